@@ -1,0 +1,26 @@
+using CoreFramework;
+using UnityEngine;
+
+namespace TelmeLor
+{
+  public sealed class StickerFactory : Factory
+  {
+    const string k_stickerPrefab = "Prefabs/Sticker";
+    
+    protected override void OnCompleteInitialisation()
+    {
+
+    }
+
+    public StickerController CreateSticker(string imageName)
+    {
+      var genericItem = ResourceUtils.LoadAndInstantiateGameObject(k_stickerPrefab);
+      var stickerView = genericItem.GetComponentInChildren<StickerView>();
+
+      var stickerController = new StickerController(m_ownerDirector, stickerView);
+      stickerController.Initialise(imageName);
+
+      return stickerController;
+    }
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+namespace FrameworkOverlay
+{
+    public abstract class PageView : MonoBehaviour
+    {
+    }
+}
