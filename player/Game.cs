@@ -1,0 +1,150 @@
+// The host's part of Unity's player for TelmeLor: the scenes of the build settings, the data folder, the frame loop,
+// and the touch and screen of the device as text commands (call, show, wait, quit).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public sealed class Game
+	{
+		public const string k_startupScene = "Startup";
+
+		public Game(string dataFolder)
+		{
+			Host.DataPath = dataFolder;
+			Host.RegisterScene(k_startupScene, typeof(TelmeLor.GameStartupLocalDirector));
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_mainMenu);
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_theme);
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_linkPix);
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_shop);
+		}
+
+		public string ActiveScene => Host.ActiveScene;
+
+		public void Start()
+		{
+			SceneManager.LoadScene(k_startupScene);
+		}
+
+		public void Frame(float deltaTime)
+		{
+			Host.Frame(deltaTime);
+		}
+
+		/// <summary>Runs one command line; returns what it prints. `wait` is left to the caller's frame loop.</summary>
+		public string Execute(string line)
+		{
+			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				return string.Empty;
+			}
+			switch (words[0])
+			{
+				case "show":
+					return Show();
+				case "call":
+					return words.Length < 2 ? "usage: call <Component>[@<object>].<Method> [args]" : Call(words[1], words.Skip(2).ToArray());
+				default:
+					return "unknown command: " + words[0];
+			}
+		}
+
+		public string Show()
+		{
+			StringBuilder builder = new StringBuilder();
+			builder.AppendLine("scene " + Host.ActiveScene);
+			foreach (GameObject gameObject in Host.Objects.Where(o => o.activeInHierarchy))
+			{
+				builder.Append(PathOf(gameObject.transform));
+				TMP_Text text = Host.ComponentsOf(gameObject).OfType<TMP_Text>().FirstOrDefault();
+				if (text != null && !string.IsNullOrEmpty(text.text))
+				{
+					builder.Append(": ").Append(text.text);
+				}
+				builder.AppendLine();
+			}
+			return builder.ToString();
+		}
+
+		private static string PathOf(Transform transform)
+		{
+			return transform.parent == null ? transform.gameObject.name : PathOf(transform.parent) + "/" + transform.gameObject.name;
+		}
+
+		private string Call(string target, string[] args)
+		{
+			int dot = target.LastIndexOf('.');
+			if (dot <= 0)
+			{
+				return "usage: call <Component>[@<object>].<Method> [args]";
+			}
+			string methodName = target.Substring(dot + 1);
+			string componentName = target.Substring(0, dot);
+			string objectName = null;
+			int at = componentName.IndexOf('@');
+			if (at >= 0)
+			{
+				objectName = componentName.Substring(at + 1);
+				componentName = componentName.Substring(0, at);
+			}
+
+			Component component = Host.Objects
+				.Where(o => o.activeInHierarchy && (objectName == null || o.name == objectName))
+				.SelectMany(o => Host.ComponentsOf(o))
+				.LastOrDefault(c => IsNamed(c.GetType(), componentName));
+			if (component == null)
+			{
+				return "no active " + componentName + (objectName == null ? string.Empty : "@" + objectName);
+			}
+
+			foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == methodName))
+			{
+				ParameterInfo[] parameters = method.GetParameters();
+				if (parameters.Count(p => p.ParameterType != typeof(PointerEventData)) != args.Length)
+				{
+					continue;
+				}
+				object[] values = new object[parameters.Length];
+				int next = 0;
+				for (int i = 0; i < parameters.Length; ++i)
+				{
+					Type type = parameters[i].ParameterType;
+					values[i] = type == typeof(PointerEventData) ? new PointerEventData() : Convert(args[next++], type);
+				}
+				object result = method.Invoke(component, values);
+				return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
+			}
+			return "no public " + methodName + " with " + args.Length + " arguments on " + component.GetType().Name;
+		}
+
+		private static bool IsNamed(Type type, string name)
+		{
+			for (; type != null; type = type.BaseType)
+			{
+				if (type.Name == name)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private static object Convert(string value, Type type)
+		{
+			if (type.IsEnum)
+			{
+				return Enum.Parse(type, value, true);
+			}
+			return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+		}
+	}
+}
