@@ -56,6 +56,19 @@ namespace TelmeLor.Tests
 			}
 		}
 
+		public object GetStatic(string typeName, string member)
+		{
+			Type type = Type(typeName);
+			FieldInfo field = type.GetField(member);
+			return field != null ? field.GetValue(null) : type.GetProperty(member).GetValue(null);
+		}
+
+		/// <summary>Presses a button as the player's `call` command does, once its component is on screen.</summary>
+		public bool Press(string target)
+		{
+			return WaitUntil(() => Execute("call " + target).Length == 0);
+		}
+
 		public void Wait(float seconds)
 		{
 			for (float time = 0.0f; time < seconds; time += k_frameStep)

@@ -1,0 +1,161 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CoreFramework
+{
+	/// <summary>
+	/// Registry of the global services and factories. Services are created, then initialised together
+	/// (CompleteInitialisation), then updated each frame by a runner object that survives scene loads
+	/// </summary>
+	public static class GlobalDirector
+	{
+		private const string k_runnerName = "GlobalDirector";
+
+		private static readonly List<Service> s_services = new List<Service>();
+		private static readonly FactorySupplier s_factorySupplier = new FactorySupplier(null);
+		private static Action s_readyCallbacks;
+		private static GlobalDirectorRunner s_runner;
+
+		public static bool IsReady
+		{
+			get;
+			private set;
+		}
+
+		public static T Service<T>() where T : Service
+		{
+			foreach (Service service in s_services)
+			{
+				if (service.GetType() == typeof(T) || service.GetBaseType() == typeof(T))
+				{
+					return (T)service;
+				}
+			}
+
+			return null;
+		}
+
+		public static T Factory<T>() where T : Factory
+		{
+			return s_factorySupplier.GetFactory<T>();
+		}
+
+		public static void RegisterService<T>() where T : Service, new()
+		{
+			foreach (Service registered in s_services)
+			{
+				if (registered.GetType() == typeof(T))
+				{
+					return;
+				}
+			}
+
+			T service = new T();
+			s_services.Add(service);
+			GetRunner();
+
+			if (IsReady)
+			{
+				InitialiseService(service);
+			}
+		}
+
+		public static void RegisterFactory<T>() where T : Factory, new()
+		{
+			s_factorySupplier.RegisterFactory<T>();
+		}
+
+		public static void CompleteInitialisation()
+		{
+			for (int i = 0; i < s_services.Count; ++i)
+			{
+				InitialiseService(s_services[i]);
+			}
+
+			s_factorySupplier.CompleteInitialisation();
+
+			if (!IsReady)
+			{
+				IsReady = true;
+				Action callbacks = s_readyCallbacks;
+				s_readyCallbacks = null;
+				callbacks.SafeInvoke();
+			}
+		}
+
+		public static void CallWhenReady(Action callback)
+		{
+			if (IsReady)
+			{
+				callback.SafeInvoke();
+			}
+			else
+			{
+				s_readyCallbacks += callback;
+			}
+		}
+
+		public static Coroutine WaitFor(float seconds, Action callback)
+		{
+			return ExecuteCoroutine(WaitForRoutine(seconds, callback));
+		}
+
+		public static Coroutine WaitForFrame(Action callback)
+		{
+			return ExecuteCoroutine(WaitForFrameRoutine(callback));
+		}
+
+		public static Coroutine ExecuteCoroutine(IEnumerator routine)
+		{
+			return GetRunner().StartCoroutine(routine);
+		}
+
+		internal static void UpdateServices()
+		{
+			if (!IsReady)
+			{
+				return;
+			}
+
+			for (int i = 0; i < s_services.Count; ++i)
+			{
+				s_services[i].ServiceUpdate();
+			}
+		}
+
+		private static void InitialiseService(Service service)
+		{
+			if (!service.m_initialised)
+			{
+				service.m_initialised = true;
+				service.OnCompleteInitialisation();
+			}
+		}
+
+		private static GlobalDirectorRunner GetRunner()
+		{
+			if (s_runner == null)
+			{
+				GameObject runnerObject = new GameObject(k_runnerName);
+				UnityEngine.Object.DontDestroyOnLoad(runnerObject);
+				s_runner = runnerObject.AddComponent<GlobalDirectorRunner>();
+			}
+
+			return s_runner;
+		}
+
+		private static IEnumerator WaitForRoutine(float seconds, Action callback)
+		{
+			yield return new WaitForSeconds(seconds);
+			callback.SafeInvoke();
+		}
+
+		private static IEnumerator WaitForFrameRoutine(Action callback)
+		{
+			yield return null;
+			callback.SafeInvoke();
+		}
+	}
+}

@@ -1,0 +1,34 @@
+// Stand-in for Unity's UnityEngine.Events.UnityEvent (engine not available here): runtime listeners only.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public class UnityEvent
+	{
+		private readonly List<UnityAction> m_listeners = new List<UnityAction>();
+
+		public void AddListener(UnityAction call)
+		{
+			m_listeners.Add(call);
+		}
+
+		public void RemoveListener(UnityAction call)
+		{
+			m_listeners.RemoveAll(listener => listener == call);
+		}
+
+		public void RemoveAllListeners()
+		{
+			m_listeners.Clear();
+		}
+
+		// Listeners added or removed while invoking take effect on the next Invoke, as in Unity.
+		public void Invoke()
+		{
+			foreach (UnityAction listener in m_listeners.ToArray())
+			{
+				listener();
+			}
+		}
+	}
+}

@@ -1,0 +1,88 @@
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace TelmeLor.Tests
+{
+	public class StartupTests
+	{
+		private const string k_mainMenu = "MainMenu";
+
+		[Fact]
+		public void NewAccountAcceptsTheLegalPopupsAndReachesTheMainMenu()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = new GameRun(folder))
+			{
+				AnswerLegalPopups(run);
+
+				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
+				Assert.Contains("Login result - NewAccount", run.Log);
+				Assert.Equal(3, ((ICollection)run.GetStatic("Assets.SimpleAndroidNotifications.NotificationManager", "Scheduled")).Count);
+			}
+			string[] serverFiles = Directory.GetFiles(Path.Combine(folder, "playfab", "files"), "*", SearchOption.AllDirectories);
+			Assert.Contains(serverFiles, file => File.ReadAllText(file).Contains("TelmeLor"));
+		}
+
+		[Fact]
+		public void ExistingAccountStartsWithoutAnyPopup()
+		{
+			string folder = GameRun.NewDataFolder();
+			FirstStart(folder);
+
+			using (GameRun run = new GameRun(folder))
+			{
+				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
+				Assert.Contains("Login result - ExistingAccount", run.Log);
+			}
+		}
+
+		[Fact]
+		public void OfflineFirstStartWaitsForRetryUntilTheServerAnswers()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = new GameRun(folder, serverReachable: false))
+			{
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("You need an Internet connection")));
+				run.Wait(5.0f);
+				Assert.Equal("Startup", run.ActiveScene);
+
+				run.SetStatic("PlayFab.PlayFabStandIn", "Reachable", true);
+				Assert.True(run.Press("PopupView.OnConfirmPressed"));
+				AnswerLegalPopups(run);
+
+				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
+				Assert.Contains("Login result - NewAccount", run.Log);
+			}
+		}
+
+		[Fact]
+		public void OfflineLaterStartGoesOnWithoutTheServer()
+		{
+			string folder = GameRun.NewDataFolder();
+			FirstStart(folder);
+
+			using (GameRun run = new GameRun(folder, serverReachable: false))
+			{
+				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
+				Assert.Contains("Login result - NoConnection", run.Log);
+			}
+		}
+
+		private static void FirstStart(string folder)
+		{
+			using (GameRun run = new GameRun(folder))
+			{
+				AnswerLegalPopups(run);
+				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
+			}
+		}
+
+		private static void AnswerLegalPopups(GameRun run)
+		{
+			Assert.True(run.Press("PopupPrivacyNoticeView.OnConfirmPressed"));
+			Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+		}
+	}
+}
