@@ -127,9 +127,9 @@ namespace CoreFramework
 
 		private static void InitialiseService(Service service)
 		{
-			if (!service.m_initialised)
+			if (!service.m_initialisationComplete)
 			{
-				service.m_initialised = true;
+				service.m_initialisationComplete = true;
 				service.OnCompleteInitialisation();
 			}
 		}

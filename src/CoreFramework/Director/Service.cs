@@ -7,7 +7,7 @@ namespace CoreFramework
 	/// </summary>
 	public abstract class Service
 	{
-		internal bool m_initialised;
+		internal bool m_initialisationComplete;
 
 		public virtual void OnCompleteInitialisation()
 		{
