@@ -19,6 +19,7 @@ namespace TelmeLor.Tests
 
 				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
 				Assert.Contains("Login result - NewAccount", run.Log);
+				Assert.DoesNotContain("[Exception]", run.Log);
 				Assert.Equal(3, ((ICollection)run.GetStatic("Assets.SimpleAndroidNotifications.NotificationManager", "Scheduled")).Count);
 			}
 			string[] serverFiles = Directory.GetFiles(Path.Combine(folder, "playfab", "files"), "*", SearchOption.AllDirectories);
