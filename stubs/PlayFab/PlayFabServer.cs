@@ -14,8 +14,6 @@ namespace PlayFab.Internal
 	internal static class PlayFabServer
 	{
 		internal const string k_unreachableMessage = "Could not connect";
-		private const int k_displayNameMinLength = 3;
-		private const int k_displayNameMaxLength = 25;
 
 		internal sealed class Failure : Exception
 		{
@@ -137,11 +135,6 @@ namespace PlayFab.Internal
 		internal static UpdateUserTitleDisplayNameResult UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request)
 		{
 			string name = request.DisplayName;
-			if (name == null || name.Length < k_displayNameMinLength || name.Length > k_displayNameMaxLength)
-			{
-				throw new Failure(PlayFabErrorCode.InvalidParams,
-					$"DisplayName must be between {k_displayNameMinLength} and {k_displayNameMaxLength} characters");
-			}
 			if (s_state.Accounts.Exists(a => a != s_loggedIn && a.DisplayName == name))
 			{
 				throw new Failure(PlayFabErrorCode.NameNotAvailable, "Name not available");

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		internal static Object Instantiate(Object original, Transform parent, bool setPosition, Vector3 position)
+		internal static Object Instantiate(Object original, Transform parent)
 		{
 			if (!Object.IsAlive(original))
 			{
@@ -36,10 +36,6 @@ namespace UnityEngine
 				foreach (KeyValuePair<Component, Component> pair in pairs)
 				{
 					FieldTable.CopyValues(pair.Key, pair.Value, map, 0);
-				}
-				if (setPosition)
-				{
-					clone.m_transform.position = position;
 				}
 			}
 			finally

@@ -71,24 +71,9 @@ namespace UnityEngine
 			return name + " (" + GetType().FullName + ")";
 		}
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, null, false, Vector3.zero);
-		}
-
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, parent, false, Vector3.zero);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, null, true, position);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, parent, true, position);
+			return (T)Cloner.Instantiate(original, parent);
 		}
 
 		// As Unity: the object goes at the end of the frame (or after t seconds).

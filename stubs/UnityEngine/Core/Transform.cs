@@ -48,16 +48,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public int childCount
-		{
-			get { return m_children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return m_children[index];
-		}
-
 		public void SetParent(Transform parent)
 		{
 			SetParent(parent, true);
