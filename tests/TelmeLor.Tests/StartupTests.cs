@@ -55,6 +55,7 @@ namespace TelmeLor.Tests
 
 				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
 				Assert.Contains("Login result - NewAccount", run.Log);
+				Assert.DoesNotContain("[Exception]", run.Log);
 			}
 		}
 
@@ -68,6 +69,7 @@ namespace TelmeLor.Tests
 			{
 				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
 				Assert.Contains("Login result - NoConnection", run.Log);
+				Assert.DoesNotContain("[Exception]", run.Log);
 			}
 		}
 
