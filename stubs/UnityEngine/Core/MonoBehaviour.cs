@@ -39,10 +39,5 @@ namespace UnityEngine
 		{
 			Coroutines.StopRoutine(this, routine);
 		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutines.StopAll(this);
-		}
 	}
 }

@@ -12,16 +12,6 @@ namespace UnityEngine.Events
 			m_listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			m_listeners.RemoveAll(listener => listener == call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			m_listeners.Clear();
-		}
-
 		// Listeners added or removed while invoking take effect on the next Invoke, as in Unity.
 		public void Invoke()
 		{
