@@ -247,12 +247,9 @@ namespace PlayFab.Internal
 			EntityKey key = KeyOrCaller(request.Entity);
 			Entity entity = OwnEntity(key);
 			CheckFileNames(request.FileNames);
+			CheckPending(entity, request.FileNames);
 			foreach (string fileName in request.FileNames)
 			{
-				if (!entity.PendingUploads.Contains(fileName))
-				{
-					throw new Failure(PlayFabErrorCode.InvalidParams, "No upload is pending for " + fileName);
-				}
 				if (!File.Exists(PendingPath(key, fileName)))
 				{
 					throw new Failure(PlayFabErrorCode.InvalidParams, fileName + " was not uploaded");
@@ -279,13 +276,7 @@ namespace PlayFab.Internal
 			EntityKey key = KeyOrCaller(request.Entity);
 			Entity entity = OwnEntity(key);
 			CheckFileNames(request.FileNames);
-			foreach (string fileName in request.FileNames)
-			{
-				if (!entity.PendingUploads.Contains(fileName))
-				{
-					throw new Failure(PlayFabErrorCode.InvalidParams, "No upload is pending for " + fileName);
-				}
-			}
+			CheckPending(entity, request.FileNames);
 			foreach (string fileName in request.FileNames)
 			{
 				File.Delete(PendingPath(key, fileName));
@@ -293,6 +284,17 @@ namespace PlayFab.Internal
 			}
 			Save();
 			return new AbortFileUploadsResponse();
+		}
+
+		private static void CheckPending(Entity entity, List<string> fileNames)
+		{
+			foreach (string fileName in fileNames)
+			{
+				if (!entity.PendingUploads.Contains(fileName))
+				{
+					throw new Failure(PlayFabErrorCode.InvalidParams, "No upload is pending for " + fileName);
+				}
+			}
 		}
 
 		internal static GetFilesResponse GetFiles(GetFilesRequest request)
