@@ -20,11 +20,12 @@ namespace Player
 		public Game(string dataFolder)
 		{
 			Host.DataPath = dataFolder;
-			Host.RegisterScene(k_startupScene, typeof(TelmeLor.GameStartupLocalDirector));
-			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_mainMenu);
-			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_theme);
-			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_linkPix);
-			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_shop);
+			Host.RegisterScene(k_startupScene, typeof(TelmeLor.GameStartupLocalDirector), typeof(AnimationAutoDestroy));
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_mainMenu, typeof(TelmeLor.MainMenuLocalDirector), typeof(FPSDisplay), typeof(FrameworkOverlay.DebugComponent), typeof(FrameworkOverlay.CrossPromoView));
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_theme, typeof(TelmeLor.ThemeLocalDirector));
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_linkPix, typeof(LinkPix.PuzzleLocalDirector));
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_shop, typeof(TelmeLor.ShopLocalDirector));
+			Host.RegisterScene(FrameworkOverlay.OverlayLocalDirector.k_overlayScene, typeof(FrameworkOverlay.OverlayLocalDirector));
 		}
 
 		public string ActiveScene => Host.ActiveScene;
@@ -72,6 +73,10 @@ namespace Player
 				}
 				builder.AppendLine();
 			}
+			foreach (string label in Host.Labels)
+			{
+				builder.AppendLine("label: " + label);
+			}
 			return builder.ToString();
 		}
 
@@ -97,10 +102,16 @@ namespace Player
 				componentName = componentName.Substring(0, at);
 			}
 
-			Component component = Host.Objects
+			// A scene's component, else a global service (the device's back key is InputService.OnBackPressed)
+			object component = Host.Objects
 				.Where(o => o.activeInHierarchy && (objectName == null || o.name == objectName))
 				.SelectMany(o => Host.ComponentsOf(o))
 				.LastOrDefault(c => IsNamed(c.GetType(), componentName));
+			if (component == null && objectName == null)
+			{
+				var services = (IEnumerable<CoreFramework.Service>)typeof(CoreFramework.GlobalDirector).GetField("s_services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				component = services.FirstOrDefault(s => IsNamed(s.GetType(), componentName));
+			}
 			if (component == null)
 			{
 				return "no active " + componentName + (objectName == null ? string.Empty : "@" + objectName);
@@ -108,18 +119,14 @@ namespace Player
 
 			foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == methodName))
 			{
-				ParameterInfo[] parameters = method.GetParameters();
-				if (parameters.Count(p => p.ParameterType != typeof(PointerEventData)) != args.Length)
+				ParameterInfo[] parameters = method.GetParameters().Where(p => p.ParameterType != typeof(PointerEventData)).ToArray();
+				if (args.Length > parameters.Length || args.Length < parameters.Count(p => !p.IsOptional))
 				{
 					continue;
 				}
-				object[] values = new object[parameters.Length];
 				int next = 0;
-				for (int i = 0; i < parameters.Length; ++i)
-				{
-					Type type = parameters[i].ParameterType;
-					values[i] = type == typeof(PointerEventData) ? new PointerEventData() : Convert(args[next++], type);
-				}
+				object[] values = method.GetParameters().Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData()
+					: next < args.Length ? Convert(args[next++], p.ParameterType) : p.DefaultValue).ToArray();
 				object result = method.Invoke(component, values);
 				return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
 			}

@@ -24,14 +24,17 @@ namespace FrameworkOverlay
 			GlobalDirector.RegisterService<MessageService>();
 			GlobalDirector.RegisterService<SceneService>();
 			GlobalDirector.RegisterService<InputService>();
+			GlobalDirector.RegisterService<ProfanityCheckerService>();
 
 			// Presentation
 			GlobalDirector.RegisterService<LocalisationService>();
 			GlobalDirector.RegisterService<AudioService>();
 			GlobalDirector.RegisterService<PopupService>();
 			GlobalDirector.RegisterService<PoolService>();
+			GlobalDirector.RegisterService<FirstEncounterService>();
 
 			// Server
+			GlobalDirector.RegisterService<TelmeLor.GameSettingsService>();
 			GlobalDirector.RegisterService<LoginService>();
 			GlobalDirector.RegisterService<FacebookService>();
 			GlobalDirector.RegisterService<CloudScriptService>();
@@ -41,6 +44,26 @@ namespace FrameworkOverlay
 			GlobalDirector.RegisterService<ConnectionService>();
 			GlobalDirector.RegisterService<MetricsService>();
 			GlobalDirector.RegisterService<LocalNotificationService>();
+			GlobalDirector.RegisterService<UserMessageService>();
+			GlobalDirector.RegisterFactory<UserMessageFactory>();
+			GlobalDirector.RegisterService<FriendsService>();
+			GlobalDirector.RegisterService<AchievementService>();
+			GlobalDirector.RegisterService<GooglePlayService>();
+			GlobalDirector.RegisterService<MultiplayerService>();
+
+			// Economy
+			GlobalDirector.RegisterService<BankService>();
+			GlobalDirector.RegisterService<GlobalBankService>();
+			GlobalDirector.RegisterService<TransactionService>();
+			GlobalDirector.RegisterService<IAPService>();
+			GlobalDirector.RegisterService<AdService>();
+			GlobalDirector.RegisterService<AttributionService>();
+			GlobalDirector.RegisterService<TelmeLor.GameProgressService>();
+			GlobalDirector.RegisterService<PushService>();
+			GlobalDirector.RegisterService<InventoryService>();
+			GlobalDirector.RegisterService<PowerupService>();
+			GlobalDirector.RegisterService<TelmeLor.TutorialService>();
+			GlobalDirector.RegisterService<RatingService>();
 
 			GlobalDirector.CompleteInitialisation();
 

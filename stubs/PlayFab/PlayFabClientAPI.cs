@@ -42,12 +42,29 @@ namespace PlayFab
 		// The server's cloud functions are not part of this stand-in: each call answers with no result and no error.
 		public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
-			PlayFabHttp.MakeApiCall(true, () => new ExecuteCloudScriptResult(), resultCallback, errorCallback);
+			PlayFabHttp.MakeApiCall(true, () => PlayFabServer.ExecuteCloudScript(request), resultCallback, errorCallback);
 		}
 
 		public static void GetFriendsList(GetFriendsListRequest request, Action<GetFriendsListResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
 			PlayFabHttp.MakeApiCall(true, () => PlayFabServer.GetFriendsList(), resultCallback, errorCallback);
+		}
+
+		// Store items come from the IAP catalog, priced in the real-money currency "RM" (cents).
+		public static void GetStoreItems(GetStoreItemsRequest request, Action<GetStoreItemsResult> resultCallback, Action<PlayFabError> errorCallback)
+		{
+			PlayFabHttp.MakeApiCall(true, () => PlayFabServer.GetStoreItems(), resultCallback, errorCallback);
+		}
+
+		// Receipts are refused unless a test's own call accepts them (PlayFabStandIn.ReceiptsAccepted).
+		public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback)
+		{
+			PlayFabHttp.MakeApiCall(true, () => PlayFabServer.ValidateReceipt(new ValidateGooglePlayPurchaseResult()), resultCallback, errorCallback);
+		}
+
+		public static void ValidateIOSReceipt(ValidateIOSReceiptRequest request, Action<ValidateIOSReceiptResult> resultCallback, Action<PlayFabError> errorCallback)
+		{
+			PlayFabHttp.MakeApiCall(true, () => PlayFabServer.ValidateReceipt(new ValidateIOSReceiptResult()), resultCallback, errorCallback);
 		}
 	}
 }

@@ -116,4 +116,44 @@ namespace PlayFab.ClientModels
 	public class UpdateUserTitleDisplayNameResult
 	{
 	}
+
+	public class GetStoreItemsRequest
+	{
+		public string CatalogVersion;
+		public string StoreId;
+	}
+
+	public class GetStoreItemsResult
+	{
+		public List<StoreItem> Store;
+	}
+
+	public class StoreItem
+	{
+		public string ItemId;
+		public Dictionary<string, uint> VirtualCurrencyPrices;
+	}
+
+	public class ValidateGooglePlayPurchaseRequest
+	{
+		public string CurrencyCode;
+		public uint? PurchasePrice;
+		public string ReceiptJson;
+		public string Signature;
+	}
+
+	public class ValidateGooglePlayPurchaseResult
+	{
+	}
+
+	public class ValidateIOSReceiptRequest
+	{
+		public string CurrencyCode;
+		public int PurchasePrice;
+		public string ReceiptData;
+	}
+
+	public class ValidateIOSReceiptResult
+	{
+	}
 }

@@ -11,6 +11,7 @@ namespace PlayFab
 		NotAuthorized,
 		NameNotAvailable,
 		EntityFileOperationPending,
+		InvalidReceipt,
 		ServiceUnavailable
 	}
 

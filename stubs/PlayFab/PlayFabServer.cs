@@ -8,6 +8,7 @@ using System.Text.Json.Serialization;
 using PlayFab.ClientModels;
 using PlayFab.EntityModels;
 using UnityEngine;
+using UnityEngine.Purchasing;
 
 namespace PlayFab.Internal
 {
@@ -154,6 +155,22 @@ namespace PlayFab.Internal
 			return new GetFriendsListResult { Friends = friends };
 		}
 
+		// The server's friend functions are not rebuilt: a test's own call gives the logged-in account a friend, an
+		// account of the server (tag "request": that account asks to be the player's friend).
+		internal static void AddFriend(string friendPlayFabId, string[] tags)
+		{
+			Load();
+			if (!s_state.Accounts.Exists(a => a.PlayFabId == friendPlayFabId))
+			{
+				Account friend = new Account { PlayFabId = friendPlayFabId, TitlePlayerAccountId = NewId(), CustomId = friendPlayFabId };
+				s_state.Accounts.Add(friend);
+				s_state.Entities.Add(EntityName(EntityTypes.master_player_account, friend.PlayFabId), new Entity());
+				s_state.Entities.Add(EntityName(EntityTypes.title_player_account, friend.TitlePlayerAccountId), new Entity());
+			}
+			s_loggedIn.Friends.Add(new Friend { FriendPlayFabId = friendPlayFabId, Tags = new List<string>(tags) });
+			Save();
+		}
+
 		private static UserAccountInfo AccountInfo(Account account)
 		{
 			return new UserAccountInfo
@@ -181,6 +198,17 @@ namespace PlayFab.Internal
 			}
 			while (s_state.Accounts.Exists(a => a.PlayFabId == id || a.TitlePlayerAccountId == id));
 			return id;
+		}
+		#endregion
+
+		#region Cloud Script
+		// The game's server functions are not rebuilt: the call is recorded as the server receives it, with no result.
+		internal static ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest request)
+		{
+			string call = request.FunctionName + " " + JsonSerializer.Serialize(request.FunctionParameter);
+			PlayFabStandIn.CloudScriptCalls.Add(call);
+			Debug.Log("PlayFab cloud script: " + call);
+			return new ExecuteCloudScriptResult();
 		}
 		#endregion
 
@@ -375,6 +403,27 @@ namespace PlayFab.Internal
 		private static string PendingPath(EntityKey key, string fileName)
 		{
 			return Path.Combine(s_folder, "files", key.Type.Value.ToString(), key.Id, "pending", fileName);
+		}
+		#endregion
+
+		#region Store
+		internal static GetStoreItemsResult GetStoreItems()
+		{
+			List<StoreItem> store = new List<StoreItem>();
+			foreach (ProductCatalogItem item in ProductCatalog.LoadDefaultCatalog().allValidProducts)
+			{
+				store.Add(new StoreItem { ItemId = item.id, VirtualCurrencyPrices = new Dictionary<string, uint> { { "RM", (uint)(item.price * 100) } } });
+			}
+			return new GetStoreItemsResult { Store = store };
+		}
+
+		internal static TResult ValidateReceipt<TResult>(TResult result)
+		{
+			if (!PlayFabStandIn.ReceiptsAccepted)
+			{
+				throw new Failure(PlayFabErrorCode.InvalidReceipt, "Receipt is invalid");
+			}
+			return result;
 		}
 		#endregion
 

@@ -63,6 +63,12 @@ namespace TelmeLor.Tests
 			return field != null ? field.GetValue(null) : type.GetProperty(member).GetValue(null);
 		}
 
+		/// <summary>The game's global service of that type (GlobalDirector.Service), for the calls no screen makes.</summary>
+		public dynamic Service(string typeName)
+		{
+			return Type("CoreFramework.GlobalDirector").GetMethod("Service").MakeGenericMethod(Type(typeName)).Invoke(null, null);
+		}
+
 		/// <summary>Presses a button as the player's `call` command does, once its component is on screen.</summary>
 		public bool Press(string target)
 		{

@@ -73,7 +73,7 @@ namespace TelmeLor.Tests
 			}
 		}
 
-		private static void FirstStart(string folder)
+		internal static void FirstStart(string folder)
 		{
 			using (GameRun run = new GameRun(folder))
 			{
@@ -82,7 +82,7 @@ namespace TelmeLor.Tests
 			}
 		}
 
-		private static void AnswerLegalPopups(GameRun run)
+		internal static void AnswerLegalPopups(GameRun run)
 		{
 			Assert.True(run.Press("PopupPrivacyNoticeView.OnConfirmPressed"));
 			Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));

@@ -112,6 +112,11 @@ namespace CoreFramework
 			return GetRunner().StartCoroutine(routine);
 		}
 
+		public static void StopCoroutine(Coroutine routine)
+		{
+			GetRunner().StopCoroutine(routine);
+		}
+
 		internal static void UpdateServices()
 		{
 			if (!IsReady)

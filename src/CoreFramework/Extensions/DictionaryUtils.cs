@@ -33,5 +33,21 @@ namespace CoreFramework
 		{
 			return JsonWrapper.AsDateTime(dictionary[key]);
 		}
+
+		/// <summary>
+		/// The value as a number; a missing key throws when required, else gives 0
+		/// </summary>
+		public static int GetInt(this Dictionary<string, object> dictionary, string key, bool required = true)
+		{
+			return (required ? dictionary[key] : dictionary.GetValueOrDefault(key)).AsInt();
+		}
+
+		/// <summary>
+		/// The value as a flag; a missing key throws when required, else gives false
+		/// </summary>
+		public static bool GetBool(this Dictionary<string, object> dictionary, string key, bool required = true)
+		{
+			return (required ? dictionary[key] : dictionary.GetValueOrDefault(key)).AsBool();
+		}
 	}
 }

@@ -7,6 +7,11 @@ namespace CoreFramework
 	/// </summary>
 	public static class StringExtension
 	{
+		public static string TrimSpaces(this string text)
+		{
+			return text.Replace(" ", string.Empty);
+		}
+
 		public static bool Matches(this string text, string pattern, StringComparator comparator)
 		{
 			switch (comparator)
@@ -16,6 +21,12 @@ namespace CoreFramework
 				default:
 					return false;
 			}
+		}
+
+		/// <summary>The text escaped for a URL's query</summary>
+		public static string FormatURL(string text)
+		{
+			return Uri.EscapeDataString(text);
 		}
 	}
 }

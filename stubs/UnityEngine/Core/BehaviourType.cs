@@ -15,6 +15,7 @@ namespace UnityEngine
 		internal readonly MethodInfo m_update;
 		internal readonly MethodInfo m_lateUpdate;
 		internal readonly MethodInfo m_onDestroy;
+		internal readonly MethodInfo m_onGUI;
 
 		private BehaviourType(Type type)
 		{
@@ -23,12 +24,13 @@ namespace UnityEngine
 			m_update = Find(type, "Update");
 			m_lateUpdate = Find(type, "LateUpdate");
 			m_onDestroy = Find(type, "OnDestroy");
+			m_onGUI = Find(type, "OnGUI");
 		}
 
-		// Start, Update or LateUpdate: the behaviour takes part in the frame loop.
+		// Start, Update, LateUpdate or OnGUI: the behaviour takes part in the frame loop.
 		internal bool InLoop
 		{
-			get { return m_start != null || m_update != null || m_lateUpdate != null; }
+			get { return m_start != null || m_update != null || m_lateUpdate != null || m_onGUI != null; }
 		}
 
 		internal static BehaviourType Of(Type type)

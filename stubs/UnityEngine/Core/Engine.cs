@@ -18,6 +18,7 @@ namespace UnityEngine
 		private static readonly List<MonoBehaviour> s_startQueue = new List<MonoBehaviour>();
 		private static readonly List<MonoBehaviour> s_updaters = new List<MonoBehaviour>();
 		private static readonly List<MonoBehaviour> s_lateUpdaters = new List<MonoBehaviour>();
+		private static readonly List<MonoBehaviour> s_guiDrawers = new List<MonoBehaviour>();
 		private static readonly List<KeyValuePair<Object, double>> s_destroyQueue = new List<KeyValuePair<Object, double>>();
 		private static readonly Dictionary<string, Type[]> s_scenes = new Dictionary<string, Type[]>();
 		private static readonly Dictionary<string, Type> s_typesByName = new Dictionary<string, Type>();
@@ -112,6 +113,16 @@ namespace UnityEngine
 					Call(behaviour.m_lateUpdate);
 				}
 			}
+			GUI.s_labels.Clear();
+			count = s_guiDrawers.Count;
+			for (int i = 0; i < count; i++)
+			{
+				MonoBehaviour behaviour = s_guiDrawers[i];
+				if (behaviour.m_enabled && !behaviour.m_destroyed && behaviour.m_gameObject.activeInHierarchy)
+				{
+					Call(behaviour.m_onGUI);
+				}
+			}
 			Coroutines.Run(true);
 			RunDestroyQueue();
 
@@ -120,6 +131,7 @@ namespace UnityEngine
 				s_destroyedBehaviours = false;
 				s_updaters.RemoveAll(b => b.m_destroyed);
 				s_lateUpdaters.RemoveAll(b => b.m_destroyed);
+				s_guiDrawers.RemoveAll(b => b.m_destroyed);
 			}
 		}
 
@@ -149,6 +161,11 @@ namespace UnityEngine
 				{
 					behaviour.m_lateUpdate = (Action)type.m_lateUpdate.CreateDelegate(typeof(Action), behaviour);
 					s_lateUpdaters.Add(behaviour);
+				}
+				if (type.m_onGUI != null)
+				{
+					behaviour.m_onGUI = (Action)type.m_onGUI.CreateDelegate(typeof(Action), behaviour);
+					s_guiDrawers.Add(behaviour);
 				}
 				if (type.m_start != null)
 				{

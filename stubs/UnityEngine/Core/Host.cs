@@ -25,7 +25,7 @@ namespace UnityEngine
 			get { return Engine.s_activeScene; }
 		}
 
-		// One frame: pending scene load; Time advances; Start; Update; coroutines; LateUpdate; end-of-frame; destroy queue.
+		// One frame: pending scene load; Time advances; Start; Update; coroutines; LateUpdate; OnGUI; end-of-frame; destroy queue.
 		public static void Frame(float deltaTime)
 		{
 			Engine.Frame(deltaTime);
@@ -41,6 +41,12 @@ namespace UnityEngine
 		public static IReadOnlyList<Component> ComponentsOf(GameObject go)
 		{
 			return go.m_components.AsReadOnly();
+		}
+
+		// The labels that OnGUI drew in the last frame.
+		public static IReadOnlyList<string> Labels
+		{
+			get { return GUI.s_labels; }
 		}
 
 		// Set by Application.Quit: the host should stop running frames.

@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal bool m_started;
 		internal System.Action m_update;
 		internal System.Action m_lateUpdate;
+		internal System.Action m_onGUI;
 		internal int m_coroutineCount;
 
 		// As Unity: runs the routine now up to its first yield; null (and an error) when the object is inactive.

@@ -59,7 +59,8 @@ namespace UnityEngine
 					case Kind.GameObject:
 						if (value == null)
 						{
-							field.SetValue(component, Child(owner, field.Name));
+							// A field named ...Prefab holds a prefab: the one asset of that name, shared as the scenes share it
+							field.SetValue(component, field.Name.EndsWith("Prefab", StringComparison.Ordinal) ? Resources.Prefab(field.Name) : Child(owner, field.Name));
 						}
 						break;
 					case Kind.ComponentList:

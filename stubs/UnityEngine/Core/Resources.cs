@@ -109,7 +109,7 @@ namespace UnityEngine
 		}
 
 		// The prefab at the path: a placeholder object, the same one for every load of that path, never in a scene.
-		private static GameObject Prefab(string path)
+		internal static GameObject Prefab(string path)
 		{
 			if (!s_prefabs.TryGetValue(path, out GameObject prefab) || prefab.m_destroyed)
 			{

@@ -108,6 +108,19 @@ namespace UnityEngine
 			}
 		}
 
+		// The child of that name; on a placeholder (the missing scene or prefab) a placeholder child when it has none.
+		public Transform Find(string name)
+		{
+			foreach (Transform child in m_children)
+			{
+				if (child.m_gameObject.name == name)
+				{
+					return child;
+				}
+			}
+			return m_gameObject.m_placeholder ? new GameObject(name, this, true, m_gameObject.m_asset, true).m_transform : null;
+		}
+
 		public int GetSiblingIndex()
 		{
 			if (!(m_parent is null))

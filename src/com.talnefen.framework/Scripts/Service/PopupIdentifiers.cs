@@ -9,6 +9,8 @@ namespace CoreFramework
         public const string k_popupAccountClash = "PopupAccountClash";
         public const string k_popupPrivacyNotice = "PopupPrivacyNotice";
         public const string k_popupGameConnecting = "PopupGameConnecting";
+        public const string k_popupMultiChoice = "PopupMultiChoice";
+        public const string k_popupMultiPanel = "PopupMultiPanel";
         public const string k_toastAchievement = "ToastAchievement";
     }
 }

@@ -26,6 +26,9 @@ namespace CoreFramework
             { PopupIdentifiers.k_popupAccountClash, popup => popup.GetComponent<PopupAccountClashView>() },
             { PopupIdentifiers.k_popupPrivacyNotice, popup => popup.GetComponent<PopupPrivacyNoticeView>() },
             { PopupIdentifiers.k_popupGameConnecting, popup => popup.GetComponent<PopupConnecting>() },
+            { PopupIdentifiers.k_popupMultiChoice, popup => popup.GetComponent<PopupMultiChoiceView>() },
+            { PopupIdentifiers.k_popupMultiPanel, popup => popup.GetComponent<PopupMultiPanel>() },
+            { PopupIdentifiers.k_toastAchievement, popup => popup.GetComponent<ToastAchievement>() },
         };
 
         private Transform m_popupRoot;

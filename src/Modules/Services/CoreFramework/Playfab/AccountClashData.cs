@@ -31,9 +31,13 @@ namespace FrameworkOverlay
 				}
 			}
 
-			foreach (KeyValuePair<string, object> currency in bankData)
+			// The server's getGlobalBank may answer with no result
+			if (bankData != null)
 			{
-				lines.Add(string.Format(k_bankLineFormat, currency.Key, currency.Value));
+				foreach (KeyValuePair<string, object> currency in bankData)
+				{
+					lines.Add(string.Format(k_bankLineFormat, currency.Key, currency.Value));
+				}
 			}
 
 			m_accountInfo = string.Join("\n", lines);

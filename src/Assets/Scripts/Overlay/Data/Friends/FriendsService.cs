@@ -197,7 +197,7 @@ namespace FrameworkOverlay
 									profileData.SetTags(friend.Tags);
 									cachedProfiles.Add(profileData);
 
-									profileData.SetFacebookData(friend.FacebookInfo.FacebookId, friend.FacebookInfo.FullName, () =>
+									profileData.SetFacebookData(friend.FacebookInfo?.FacebookId, friend.FacebookInfo?.FullName, () =>
 									{
 										if (cachedProfiles.Count == result.Friends.Count)
 										{

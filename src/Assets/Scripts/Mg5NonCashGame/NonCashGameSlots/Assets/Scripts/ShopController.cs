@@ -226,6 +226,7 @@ namespace TelmeLor
         ShowConfirmPopup(m_localisationService.GetGameText(purchaseTypeID), cost, () =>
         {
           m_transactionService.Spend(costs);
+          m_transactionService.Reward(rewards);
           var customEventName = string.Format(MetricsIdentifiers.k_shopBoughtFormat, purchaseTypeID);
           m_attributionService.LogCustomEvent(customEventName);
           m_metricsService.LogSinkCreditsEvent(cost, MetricsIdentifiers.k_typePurchase, purchaseTypeID);

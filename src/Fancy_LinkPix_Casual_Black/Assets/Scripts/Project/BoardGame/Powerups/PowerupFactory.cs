@@ -1,0 +1,13 @@
+using CoreFramework;
+using TelmeLor;
+
+namespace LinkPix
+{
+    public sealed class PowerupFactory : Factory
+    {
+        public PowerupController CreatePowerup(PowerupType type, PowerupView view)
+        {
+            return new PowerupController((LocalDirector)m_ownerDirector, type, view);
+        }
+    }
+}

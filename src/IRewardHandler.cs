@@ -1,0 +1,7 @@
+namespace FrameworkOverlay
+{
+	public interface IRewardHandler
+	{
+		void Reward(InventoryItem item);
+	}
+}

@@ -1,0 +1,279 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using Xunit;
+
+namespace TelmeLor.Tests
+{
+	public class PuzzleTests
+	{
+		// The paths of the hall's first puzzle (5 x 5), by cell index; a far cell is entered straight after the start
+		private static readonly int[][] k_solution = { new[] { 0, 5 }, new[] { 1, 3 }, new[] { 4, 9 }, new[] { 6, 8 }, new[] { 10, 15 },
+			new[] { 11, 12 }, new[] { 13 }, new[] { 14, 19 }, new[] { 16, 18 }, new[] { 20, 22 }, new[] { 23, 24 } };
+
+		[Fact]
+		public void LinkingCompletesChainsOfTheirNumberAndDropsReleasedOnes()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Link(run, 0, 5);
+				Link(run, 1, 3);
+				Link(run, 13);
+				Assert.Equal("[[0,5],[1,2,3],[13]]", Links(folder));
+
+				Tap(run, "OnPointerDown", 6);
+				Tap(run, "OnPointerEnter", 7);
+				Assert.Contains("m_linkInfoFloater: 2", run.Execute("show"));
+				Tap(run, "OnPointerUp", 7);
+				Assert.DoesNotContain("m_linkInfoFloater", run.Execute("show"));
+				Assert.Equal("[[0,5],[1,2,3],[13]]", Links(folder));
+			}
+		}
+
+		[Fact]
+		public void DoubleTapOnACompletedLinkUndoesIt()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Link(run, 0, 5);
+				Link(run, 1, 3);
+				run.Wait(0.5f);
+				Tap(run, "OnPointerUp", 2);
+				run.Wait(0.2f);
+				Tap(run, "OnPointerUp", 2);
+				Assert.Equal("[[0,5]]", Links(folder));
+			}
+		}
+
+		[Fact]
+		public void QuittingSavesTheLinksAndReopeningPutsThemBack()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Link(run, 0, 5);
+				Link(run, 1, 3);
+				Assert.True(run.Press("PuzzleView.OnQuitTapped"));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("LinkPix_hall_1/m_backgroundNotComplete")));
+			}
+			using (GameRun run = OpenPuzzle(folder, firstStart: false))
+			{
+				Link(run, 0, 5);
+				Assert.Equal("[[0,5],[1,2,3]]", Links(folder));
+				run.Wait(0.5f);
+				Tap(run, "OnPointerUp", 5);
+				Tap(run, "OnPointerUp", 5);
+				Assert.Equal("[[1,2,3]]", Links(folder));
+			}
+		}
+
+		[Fact]
+		public void CompletingThePuzzleShowsTheStickerAndReturnsToTheTheme()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Solve(run);
+				Assert.True(run.Press("PuzzleButtonComponent@m_nextButton.OnClicked"));
+				Assert.Contains("m_bestTimeBadge", run.Execute("show"));
+				Assert.True(run.Press("PuzzleView.OnStickerDismissTapped"));
+				Assert.True(run.Press("PuzzleButtonComponent@m_quitButton.OnClicked"));
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("LinkPix_hall_1/m_replayButton")));
+				Assert.Contains("\"Complete\":true", File.ReadAllText(ProgressFile(folder)));
+				Assert.DoesNotContain("[Exception]", run.Log);
+			}
+		}
+
+		[Fact]
+		public void HintsFillAPathOrOpenTheHintsAndCreditsMenus()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Assert.True(run.Press("PuzzleView.OnHintTapped"));
+				Tap(run, "OnPointerDown", 2);
+				Assert.Contains("m_hintsMenuView/m_hintsInfoText: 0 hints - 0 credits", run.Execute("show"));
+				Assert.True(run.Press("HintsMenuView.OnHintTapped 0"));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				Assert.Contains("m_creditsMenuView/m_creditsInfoText", run.Execute("show"));
+				Assert.True(run.Press("CreditsMenuView.OnExitTapped"));
+
+				run.Service("CoreFramework.BankService").Deposit("Hint", 2);
+				Assert.True(run.Press("PuzzleView.OnHintTapped"));
+				Tap(run, "OnPointerDown", 2);
+				Assert.Equal("[[1,2,3]]", Links(folder));
+				Assert.Contains("m_hintText: 1", run.Execute("show"));
+			}
+		}
+
+		[Fact]
+		public void TheFirstPuzzleRunsTheTutorialThenStartsTheTimer()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder, tutorial: false))
+			{
+				Assert.Contains("m_tutorialHolder", run.Execute("show"));
+				for (int page = 0; page < 6; page++)
+				{
+					Assert.True(run.Press("PuzzleView.OnNextTutorialTapped"));
+					run.Wait(0.5f);
+				}
+				string screen = run.Execute("show");
+				run.Wait(2.0f);
+				Assert.DoesNotContain("m_tutorialHolder", screen);
+				Assert.NotEqual(screen, run.Execute("show"));
+			}
+			using (GameRun run = OpenPuzzle(folder, firstStart: false, tutorial: false))
+			{
+				Assert.DoesNotContain("m_tutorialHolder", run.Execute("show"));
+			}
+		}
+
+		[Fact]
+		public void ZoomingOutNearTheEndHighlightsTheUnusedNumbers()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				foreach (int[] path in k_solution.Take(k_solution.Length - 1))
+				{
+					Link(run, path);
+				}
+				Assert.True(run.Press("PuzzleView.OnZoomSliderChanged 0.5"));
+				Assert.True(run.Press("PuzzleView.OnGridScrolled"));
+				Assert.DoesNotContain("m_cellPrefab_23/m_highlightImage", run.Execute("show"));
+				Assert.True(run.Press("PuzzleView.OnZoomSliderChanged 0"));
+				Assert.Contains("m_cellPrefab_23/m_highlightImage", run.Execute("show"));
+				Assert.DoesNotContain("m_cellPrefab_22/m_highlightImage", run.Execute("show"));
+			}
+		}
+
+		[Fact]
+		public void ResetClearsTheProgressAndQuitReturnsToTheTheme()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Link(run, 0, 5);
+				Assert.True(run.Press("PuzzleButtonComponent@m_resetButton.OnClicked"));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				Assert.Equal("[]", Links(folder));
+				Assert.True(run.Press("PuzzleView.OnQuitTapped"));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				Assert.True(run.WaitUntil(() => run.ActiveScene == "Theme"));
+			}
+		}
+
+		[Fact]
+		public void AChainCompletesOnlyOnTheSameNumberWithNoThirdNumberAndTrimsWhenGoingBack()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Link(run, 0, 1);
+				Link(run, 6, 11, 16);
+				Assert.False(File.Exists(ProgressFile(folder)));
+
+				Tap(run, "OnPointerDown", 16);
+				Tap(run, "OnPointerEnter", 17);
+				Tap(run, "OnPointerEnter", 12);
+				Tap(run, "OnPointerEnter", 17);
+				Tap(run, "OnPointerEnter", 18);
+				Assert.Equal("[[16,17,18]]", Links(folder));
+			}
+		}
+
+		[Fact]
+		public void OnlyTwoTapsWithinFourTenthsOfASecondUndo()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Link(run, 0, 5);
+				run.Wait(0.5f);
+				Tap(run, "OnPointerUp", 0);
+				run.Wait(0.5f);
+				Tap(run, "OnPointerUp", 0);
+				Assert.Equal("[[0,5]]", Links(folder));
+			}
+		}
+
+		[Fact]
+		public void TheHintButtonHidesOnceEveryPathIsSolvedAndASlowerReplayKeepsTheBestTime()
+		{
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = OpenPuzzle(folder))
+			{
+				Link(run, 13);
+				Assert.Contains("m_powerupHintView", run.Execute("show"));
+				Solve(run);
+				Assert.True(run.WaitUntil(() => !run.Execute("show").Contains("m_powerupHintView")));
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bestTimeBadge")));
+			}
+			using (GameRun run = OpenPuzzle(folder, firstStart: false))
+			{
+				run.Wait(3.0f);
+				Solve(run);
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_nextButton")));
+				Assert.DoesNotContain("m_bestTimeBadge", run.Execute("show"));
+			}
+		}
+
+		// Starts the game on the folder, opens the hall's first puzzle and, unless asked not to, pages through the tutorial
+		private static GameRun OpenPuzzle(string folder, bool firstStart = true, bool tutorial = true)
+		{
+			GameRun run = new GameRun(folder);
+			if (firstStart)
+			{
+				StartupTests.AnswerLegalPopups(run);
+			}
+			Assert.True(run.Press("ThemeButtonView@Theme_hall.OnTapped"));
+			Assert.True(run.Press("PuzzleButtonView@LinkPix_hall_1.OnTapped"));
+			Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_cellPrefab_24")));
+			run.Wait(1.0f);
+			for (int page = 0; firstStart && tutorial && page < 6; page++)
+			{
+				Assert.True(run.Press("PuzzleView.OnNextTutorialTapped"));
+				run.Wait(0.5f);
+			}
+			return run;
+		}
+
+		private static void Solve(GameRun run)
+		{
+			foreach (int[] path in k_solution)
+			{
+				Link(run, path);
+			}
+		}
+
+		private static void Link(GameRun run, params int[] cells)
+		{
+			Tap(run, "OnPointerDown", cells[0]);
+			foreach (int cell in cells.Skip(1))
+			{
+				Tap(run, "OnPointerEnter", cell);
+			}
+			Tap(run, "OnPointerUp", cells.Last());
+		}
+
+		private static void Tap(GameRun run, string handler, int cell)
+		{
+			Assert.Equal(string.Empty, run.Execute("call CellView@m_cellPrefab_" + cell + "." + handler));
+			run.Wait(0.1f);
+		}
+
+		private static string ProgressFile(string folder)
+		{
+			return Path.Combine(folder, "cache", "puzzle_progress_LinkPix_hall_1.json");
+		}
+
+		private static string Links(string folder)
+		{
+			return JsonDocument.Parse(File.ReadAllText(ProgressFile(folder))).RootElement.GetProperty("Links").GetRawText();
+		}
+	}
+}
