@@ -155,6 +155,13 @@ namespace TelmeLor.Tests
 				Shows(run, "m_achievementItem/m_name: Collector");
 				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
 				Shows(run, "/m_achievementsPageView");
+
+				// 7 AP at the server's 0.5 give 3 whole credits, for which only 6 AP are taken
+				Assert.True(run.Press("CurrencyConversionPanel.OnSliderValueChanged 7"));
+				Assert.True(run.Press("CurrencyConversionPanel.OnConvertPressed"));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				dynamic bank = run.Service("CoreFramework.BankService");
+				Assert.True(run.WaitUntil(() => (int)bank.GetBalance("credits") == 3 && (int)bank.GetBalance("AP") == 4));
 			}
 
 			using (GameRun run = new GameRun(folder))

@@ -5,44 +5,39 @@ using CoreFramework.Json;
 namespace FrameworkOverlay
 {
 	/// <summary>
-	/// The publisher's bank shared by its games: converts a global currency into this game's credits through the server
+	/// The publisher's bank shared by its games: converts a global currency into this game's credits at the rate that
+	/// the server publishes in its title data
 	/// </summary>
 	public sealed class GlobalBankService : Service
 	{
 		private const string k_localCurrency = "credits";
-		private const string k_keyCurrency = "currencyID";
-		private const string k_keyAmount = "amount";
-		private const string k_keyRate = "rate";
+		private const string k_keyConversionRates = "ConversionRates";
 
-		private CloudScriptService m_cloudScriptService;
+		private ServerDataService m_serverDataService;
 		private BankService m_bankService;
 
 		public override void OnCompleteInitialisation()
 		{
-			m_cloudScriptService = GlobalDirector.Service<CloudScriptService>();
+			m_serverDataService = GlobalDirector.Service<ServerDataService>();
 			m_bankService = GlobalDirector.Service<BankService>();
 		}
 
 		public void RetrieveConversionRate(string currencyID, Action<float> callback)
 		{
-			m_cloudScriptService.ImmediateCloudScript("getConversionRate", new JsonDictionary { { k_keyCurrency, currencyID } },
-				(dictionary) => callback.SafeInvoke(dictionary == null ? 0.0f : Convert.ToSingle(dictionary.GetValueOrDefault(k_keyRate, 0.0))),
+			m_serverDataService.RetrieveTitleData(k_keyConversionRates,
+				(rates) => callback.SafeInvoke(Convert.ToSingle(rates.GetValueOrDefault(currencyID, 0.0))),
 				() => callback.SafeInvoke(0.0f));
 		}
 
 		public void ConvertGlobalToLocalCurrency(string currencyID, int amount, int amountConverted, Action<bool> callback)
 		{
-			m_cloudScriptService.ImmediateCloudScript("convertGlobalCurrency", new JsonDictionary { { k_keyCurrency, currencyID }, { k_keyAmount, amount } },
-				(dictionary) =>
-				{
-					if (dictionary != null)
-					{
-						m_bankService.Withdraw(currencyID, amount);
-						m_bankService.Deposit(k_localCurrency, amountConverted);
-					}
-					callback.SafeInvoke(dictionary != null);
-				},
-				() => callback.SafeInvoke(false));
+			bool affordable = m_bankService.CanAfford(currencyID, amount);
+			if (affordable)
+			{
+				m_bankService.Withdraw(currencyID, amount);
+				m_bankService.Deposit(k_localCurrency, amountConverted);
+			}
+			callback.SafeInvoke(affordable);
 		}
 	}
 }
