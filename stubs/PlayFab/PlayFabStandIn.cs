@@ -1,4 +1,4 @@
-// Stand-in test hooks on the PlayFab server (the game's server is not available here): its reachability, the cloud script calls it received and the friends its functions give.
+// Stand-in test hooks on the PlayFab server (the game's server is not available here): its reachability, whether it accepts receipts, the cloud script calls it received and the friends its functions give.
 using System.Collections.Generic;
 
 namespace PlayFab

@@ -33,7 +33,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void PushMessageReachesTheServerThroughItsCloudScriptFunction()
 		{
-			using (GameRun run = SceneComponentTests.NewPlayerInMainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				run.Service("FrameworkOverlay.PushService").SendPushMessage("FRIEND1", "Challenge", "Beat my time");
 
@@ -71,7 +71,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void GameSettingsComeFromTheFileTheMasterManifestNames()
 		{
-			using (GameRun run = SceneComponentTests.NewPlayerInMainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				dynamic settings = run.Service("FrameworkOverlay.SettingsService");
 				Assert.True(settings.m_loaded);
@@ -86,7 +86,7 @@ namespace TelmeLor.Tests
 		public void InventoryKeepsWhatIsAffordableOnTheServerAcrossRestarts()
 		{
 			string folder = GameRun.NewDataFolder();
-			using (GameRun run = SceneComponentTests.NewPlayerInMainMenu(folder))
+			using (GameRun run = MainMenuTests.MainMenu(folder))
 			{
 				dynamic inventory = run.Service("FrameworkOverlay.InventoryService");
 				inventory.Deposit("Key", 3);

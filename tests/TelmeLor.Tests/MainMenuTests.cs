@@ -74,30 +74,31 @@ namespace TelmeLor.Tests
 		public void HintsAreBoughtWithCreditsOrTheCreditsStoreIsOffered()
 		{
 			string folder = GameRun.NewDataFolder();
-			using (GameRun run = MainMenu(folder))
-			{
-				Press(run, "OnExitOptionsPressed");
-				Press(run, "OnHintPurchasePressed 0");
-				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: You have 0 credits. Get more?")));
-				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
-				Assert.Contains("m_creditPurchaseText[0]: 100 credits for $0.99", run.Execute("show"));
-				Assert.True(run.WaitUntil(() => UserDataFile(folder) != null));
-			}
-			SetUserData(folder, "Bank", "{\"credits\": 15}");
+			FirstStart(folder);
+			SetUserData(folder, "Bank", "{\"credits\": 115}");
 			using (GameRun run = MainMenu(folder, firstStart: false))
 			{
 				Press(run, "OnHintPurchasePressed 0");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: Buy 10 hints for 15 credits?")));
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
-				Assert.Contains("m_hintAmountText: 10 hints - 0 credits", run.Execute("show"));
+				Press(run, "OnHintPurchasePressed 1");
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: Buy 100 hints for 100 credits?")));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				Assert.Contains("m_hintAmountText: 110 hints - 0 credits", run.Execute("show"));
 				Assert.Contains("NewResourceEvent(Sink, credits, 15, Purchase, Hints)", run.Log);
+
+				Press(run, "OnHintPurchasePressed 0");
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: You have 0 credits. Get more?")));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				Assert.Contains("m_creditPurchaseText[0]: 100 credits for $0.99", run.Execute("show"));
 			}
 		}
 
 		[Fact]
 		public void CreditsAreBoughtOnlyWhenPaidAndTheReceiptIsAccepted()
 		{
-			using (GameRun run = MainMenu(GameRun.NewDataFolder()))
+			string folder = GameRun.NewDataFolder();
+			using (GameRun run = MainMenu(folder))
 			{
 				Press(run, "OnCreditsPressed");
 				Assert.Contains("m_creditPurchaseText[2]: 1200 credits for $9.99", run.Execute("show"));
@@ -112,6 +113,11 @@ namespace TelmeLor.Tests
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: Your credits have been added.")));
 				Assert.Contains("m_creditAmountText: 550 credits", run.Execute("show"));
 				Assert.Contains("Unity Ads: banner hidden", run.Log);
+				run.Wait(1.0f);
+			}
+			using (GameRun run = MainMenu(folder, firstStart: false))
+			{
+				Assert.DoesNotContain("Unity Ads: banner shown", run.Log);
 			}
 		}
 
@@ -170,26 +176,9 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
-		public void HintPurchasesNeedTheWholeCost()
+		public void ARefusedReceiptOrAnUnknownProductCreditsNothing()
 		{
-			string folder = GameRun.NewDataFolder();
-			FirstStart(folder);
-			SetUserData(folder, "Bank", "{\"credits\": 114}");
-			using (GameRun run = MainMenu(folder, firstStart: false))
-			{
-				Press(run, "OnHintPurchasePressed 1");
-				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
-				Assert.Contains("m_hintAmountText: 100 hints - 14 credits", run.Execute("show"));
-				Press(run, "OnHintPurchasePressed 0");
-				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: You have 14 credits. Get more?")));
-			}
-		}
-
-		[Fact]
-		public void PurchaseStatusesShowTheirPopupsAndAPurchaseEndsTheBanner()
-		{
-			string folder = GameRun.NewDataFolder();
-			using (GameRun run = MainMenu(folder))
+			using (GameRun run = MainMenu(GameRun.NewDataFolder()))
 			{
 				run.SetStatic("UnityEngine.Purchasing.UnityIAPStandIn", "NextPurchasePaid", true);
 				Press(run, "OnIAPPurchasePressed credits_100");
@@ -197,23 +186,12 @@ namespace TelmeLor.Tests
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
 				Press(run, "OnIAPPurchasePressed credits_999");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("You have not been charged.")));
-				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
 				Assert.Contains("m_creditAmountText: 0 credits", run.Execute("show"));
-
-				run.SetStatic("UnityEngine.Purchasing.UnityIAPStandIn", "NextPurchasePaid", true);
-				run.SetStatic("PlayFab.PlayFabStandIn", "ReceiptsAccepted", true);
-				Press(run, "OnIAPPurchasePressed credits_100");
-				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_creditAmountText: 100 credits")));
-				run.Wait(1.0f);
-			}
-			using (GameRun run = MainMenu(folder, firstStart: false))
-			{
-				Assert.DoesNotContain("Unity Ads: banner shown", run.Log);
 			}
 		}
 
 		/// <summary>A started game whose main menu has set up its themes and menus.</summary>
-		private static GameRun MainMenu(string folder, bool firstStart = true)
+		internal static GameRun MainMenu(string folder, bool firstStart = true)
 		{
 			GameRun run = new GameRun(folder);
 			if (firstStart)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
@@ -21,9 +20,16 @@ namespace TelmeLor.Tests
 				Shows(run, "m_profileItem/m_score: 0 trophies");
 				Assert.DoesNotContain("/m_gamesPageView", run.Execute("show"));
 
+				// Away from the games page, the back button runs the page's own back: the profile closes its panel
+				Assert.True(run.Press("ProfilePageView.OnProfilePanelSelected"));
+				Assert.Contains("/m_profilePicturesPanel", run.Execute("show"));
+				Assert.True(run.Press("InputService.OnBackPressed"));
+				Assert.DoesNotContain("/m_profilePicturesPanel", run.Execute("show"));
+				Assert.Equal("Overlay", run.ActiveScene);
+
 				Assert.True(run.Press("OverlayLocalDirector.RequestPageChange Games"));
 				Shows(run, "/m_gamesPageView");
-				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
+				Assert.True(run.Press("InputService.OnBackPressed"));
 				Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
 				Assert.DoesNotContain("[Exception]", run.Log);
 			}
@@ -38,7 +44,7 @@ namespace TelmeLor.Tests
 				Assert.DoesNotContain("CrossPromoView/m_gameItem/m_name: TelmeLor", run.Execute("show"));
 				Assert.True(run.Press("GameItem@m_gameItem.OnPressed"));
 				Shows(run, "/m_gameDetailPageView/m_storeButtonHolder");
-				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
+				Assert.True(run.Press("InputService.OnBackPressed"));
 
 				Shows(run, "m_gamesHolder/WordGarden/m_name: Word Garden");
 				Assert.Contains("m_gamesHolder/TelmeLor/m_name: TelmeLor", run.Execute("show"));
@@ -47,7 +53,7 @@ namespace TelmeLor.Tests
 				Assert.True(run.Press("GameItem@m_gameItem.OnPressed"));
 				Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=com.talnefen.picrosspark", run.Log);
 
-				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
+				Assert.True(run.Press("InputService.OnBackPressed"));
 				Assert.True(run.Press("GameItem@TelmeLor.OnPressed"));
 				Shows(run, "m_gameDescription: Link the numbers");
 				Assert.DoesNotContain("/m_storeButtonHolder", run.Execute("show"));
@@ -124,9 +130,7 @@ namespace TelmeLor.Tests
 
 				Assert.True(run.Press("LanguagePanel.OnLanguagePressed"));
 				Assert.True(run.Press("LanguageItem@French.OnPressed"));
-				Assert.True(run.Press("OverlayLocalDirector.RequestPageChange Games"));
-				Shows(run, "/m_gamesPageView");
-				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
+				Assert.True(run.Press("OverlayLocalDirector.OnExitOverlay"));
 				Shows(run, "m_hintPurchaseText[0]: 10 indices pour 15 crédits");
 				Assert.DoesNotContain("[Exception]", run.Log);
 			}
@@ -153,7 +157,7 @@ namespace TelmeLor.Tests
 
 				Assert.True(run.Press("AchievementItemView@TelmeLor1.OnPressed"));
 				Shows(run, "m_achievementItem/m_name: Collector");
-				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
+				Assert.True(run.Press("InputService.OnBackPressed"));
 				Shows(run, "/m_achievementsPageView");
 
 				// 7 AP at the server's 0.5 give 3 whole credits, for which only 6 AP are taken
@@ -175,7 +179,7 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
-		public void AchievementProgressCountsRepetitionsValuesAndOnlyThisGamesEvents()
+		public void AchievementProgressCountsRepetitionsAndMatchesValues()
 		{
 			using (GameRun run = MainMenu())
 			{
@@ -192,26 +196,6 @@ namespace TelmeLor.Tests
 				Assert.Equal(10, (int)achievements.GetAchievementProgress(1));
 				Assert.True((bool)achievements.IsAchievementUnlocked(2));
 				Assert.Equal(160, (int)run.Service("CoreFramework.BankService").GetBalance("AP"));
-			}
-		}
-
-		[Fact]
-		public void EachPageGoesBackToItsParentOrClosesItsPanels()
-		{
-			using (GameRun run = Overlay())
-			{
-				Assert.True(run.Press("GameItem@PicrossPark.OnPressed"));
-				Shows(run, "/m_gameDetailPageView");
-				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
-				Shows(run, "/m_gamesPageView");
-
-				Assert.True(run.Press("OverlayLocalDirector.RequestPageChange Profile"));
-				Shows(run, "m_profileItem/m_score");
-				Assert.True(run.Press("ProfilePageView.OnProfilePanelSelected"));
-				Assert.Contains("/m_profilePicturesPanel", run.Execute("show"));
-				Assert.True(run.Press("OverlayLocalDirector.OnBackPressed"));
-				Assert.DoesNotContain("/m_profilePicturesPanel", run.Execute("show"));
-				Assert.Equal("Overlay", run.ActiveScene);
 			}
 		}
 

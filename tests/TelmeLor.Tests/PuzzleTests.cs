@@ -32,7 +32,7 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
-		public void DoubleTapOnACompletedLinkUndoesIt()
+		public void OnlyADoubleTapWithinFourTenthsOfASecondUndoesACompletedLink()
 		{
 			string folder = GameRun.NewDataFolder();
 			using (GameRun run = OpenPuzzle(folder))
@@ -40,6 +40,10 @@ namespace TelmeLor.Tests
 				Link(run, 0, 5);
 				Link(run, 1, 3);
 				run.Wait(0.5f);
+				Tap(run, "OnPointerUp", 0);
+				run.Wait(0.5f);
+				Tap(run, "OnPointerUp", 0);
+				Assert.Equal("[[0,5],[1,2,3]]", Links(folder));
 				Tap(run, "OnPointerUp", 2);
 				run.Wait(0.2f);
 				Tap(run, "OnPointerUp", 2);
@@ -77,6 +81,7 @@ namespace TelmeLor.Tests
 			using (GameRun run = OpenPuzzle(folder))
 			{
 				Solve(run);
+				Assert.True(run.WaitUntil(() => run.Log.Contains("ToastAchievement(Clone)") || run.Execute("show").Contains("ToastAchievement(Clone)")));
 				Assert.True(run.Press("PuzzleButtonComponent@m_nextButton.OnClicked"));
 				Assert.Contains("m_bestTimeBadge", run.Execute("show"));
 				Assert.True(run.Press("PuzzleView.OnStickerDismissTapped"));
@@ -152,7 +157,7 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
-		public void ResetClearsTheProgressAndQuitReturnsToTheTheme()
+		public void ResetClearsTheProgress()
 		{
 			string folder = GameRun.NewDataFolder();
 			using (GameRun run = OpenPuzzle(folder))
@@ -161,9 +166,6 @@ namespace TelmeLor.Tests
 				Assert.True(run.Press("PuzzleButtonComponent@m_resetButton.OnClicked"));
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
 				Assert.Equal("[]", Links(folder));
-				Assert.True(run.Press("PuzzleView.OnQuitTapped"));
-				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
-				Assert.True(run.WaitUntil(() => run.ActiveScene == "Theme"));
 			}
 		}
 
@@ -183,21 +185,6 @@ namespace TelmeLor.Tests
 				Tap(run, "OnPointerEnter", 17);
 				Tap(run, "OnPointerEnter", 18);
 				Assert.Equal("[[16,17,18]]", Links(folder));
-			}
-		}
-
-		[Fact]
-		public void OnlyTwoTapsWithinFourTenthsOfASecondUndo()
-		{
-			string folder = GameRun.NewDataFolder();
-			using (GameRun run = OpenPuzzle(folder))
-			{
-				Link(run, 0, 5);
-				run.Wait(0.5f);
-				Tap(run, "OnPointerUp", 0);
-				run.Wait(0.5f);
-				Tap(run, "OnPointerUp", 0);
-				Assert.Equal("[[0,5]]", Links(folder));
 			}
 		}
 

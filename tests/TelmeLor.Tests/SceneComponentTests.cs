@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 using CoreFramework;
@@ -10,15 +12,6 @@ namespace TelmeLor.Tests
 	/// <summary>The small components that scenes and popups carry.</summary>
 	public sealed class SceneComponentTests
 	{
-		/// <summary>A first start on the folder (a new one by default), through the legal popups into the main menu.</summary>
-		internal static GameRun NewPlayerInMainMenu(string folder = null)
-		{
-			GameRun run = new GameRun(folder ?? GameRun.NewDataFolder());
-			StartupTests.AnswerLegalPopups(run);
-			Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
-			return run;
-		}
-
 		private static RectTransform NewRect(string name, Vector2 size)
 		{
 			RectTransform rect = new GameObject(name).AddComponent<RectTransform>();
@@ -29,7 +22,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void MainMenuDrawsTheFrameTimeAndHidesTheDebugObjectInAReleaseBuild()
 		{
-			using (GameRun run = NewPlayerInMainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				run.Wait(4.0f);
 				string screen = run.Execute("show");
@@ -54,7 +47,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void MultiChoicePopupShowsItsChoicesAndReportsTheOneChosen()
 		{
-			using (GameRun run = NewPlayerInMainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				dynamic popup = run.Service("CoreFramework.PopupService").QueuePopup(PopupIdentifiers.k_popupMultiChoice);
 				string chosen = null;
@@ -70,7 +63,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void MultiPanelPopupShowsOnePanelAtATimeAndClosesAfterTheLast()
 		{
-			using (GameRun run = NewPlayerInMainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				run.Service("CoreFramework.PopupService").QueuePopup(PopupIdentifiers.k_popupMultiPanel);
 				Assert.True(run.Press("PopupMultiPanel.OnNextPanelPressed"));
@@ -87,7 +80,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void AccountClashPopupShowsBothAccountsAndKeepingThisOneGoesOn()
 		{
-			using (GameRun run = NewPlayerInMainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				bool resolved = false;
 				run.Service("FrameworkOverlay.ConnectionService").OnAccountClash((Action)(() => resolved = true));
@@ -102,29 +95,31 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void ContentScaleFitterFitsItsContentInItsParentAFrameAfterItStarts()
 		{
-			RectTransform screen = NewRect("Screen", new Vector2(1080.0f, 1920.0f));
+			RectTransform panel = NewRect("Panel", new Vector2(1000.0f, 600.0f));
 			RectTransform content = NewRect("Content", new Vector2(200.0f, 100.0f));
-			content.SetParent(screen, false);
+			content.SetParent(panel, false);
 			content.gameObject.AddComponent<ContentScaleFitter>();
 			Assert.Equal(Vector3.zero, content.localScale);
 
 			Host.Frame(GameRun.k_frameStep);
 			Host.Frame(GameRun.k_frameStep);
-			Assert.Equal(5.4f, content.localScale.x, 3);
+			Assert.Equal(5.0f, content.localScale.x, 3);
 		}
 
 		[Fact]
-		public void SceneChangeButtonSwitchesToTheSceneItNames()
+		public void SceneChangeButtonOnAMenuObjectSwitchesToTheSceneItNames()
 		{
-			GlobalDirector.RegisterService<SceneService>();
-			GlobalDirector.CompleteInitialisation();
-			Host.RegisterScene("Shop");
-			SceneChangeButton button = new GameObject("Shop").AddComponent<SceneChangeButton>();
-			typeof(SceneChangeButton).GetField("m_sceneEnum", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(button, GameScenes.Shop);
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
+			{
+				// Held by a main menu object, its scene set to the shop as the scene file would
+				dynamic menu = ((IEnumerable<object>)run.GetStatic("UnityEngine.Host", "Objects")).Cast<dynamic>().First(o => o.name == "m_mainMenuView");
+				Type type = ((object)run.Service("CoreFramework.SceneService")).GetType().Assembly.GetType("TelmeLor.SceneChangeButton");
+				FieldInfo scene = type.GetField("m_sceneEnum", BindingFlags.NonPublic | BindingFlags.Instance);
+				scene.SetValue(menu.AddComponent(type), Enum.Parse(scene.FieldType, "Shop"));
 
-			button.OnSceneChangeTapped();
-			Host.Frame(GameRun.k_frameStep);
-			Assert.Equal("Shop", Host.ActiveScene);
+				Assert.True(run.Press("SceneChangeButton.OnSceneChangeTapped"));
+				Assert.True(run.WaitUntil(() => run.ActiveScene == "Shop"));
+			}
 		}
 
 		[Fact]

@@ -119,12 +119,7 @@ namespace TelmeLor.Tests
 		/// <summary>A started game switched to the Shop scene as a SceneChangeButton would switch it.</summary>
 		private static GameRun Shop(string folder, bool skipTutorial = false, bool firstStart = true, bool snapToPowerups = false)
 		{
-			GameRun run = new GameRun(folder);
-			if (firstStart)
-			{
-				StartupTests.AnswerLegalPopups(run);
-			}
-			Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
+			GameRun run = MainMenuTests.MainMenu(folder, firstStart);
 			run.SetStatic("TelmeLor.ShopLocalDirector", "s_snapToPowerups", snapToPowerups);
 			if (snapToPowerups)
 			{

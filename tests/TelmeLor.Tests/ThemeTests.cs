@@ -165,7 +165,7 @@ namespace TelmeLor.Tests
 				Enter(run, "hall");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: Would you rate the game on the store?")));
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
-				Assert.Contains("OpenURL: ", run.Log);
+				Assert.Contains("OpenURL: https://play.google.com/", run.Log);
 
 				Assert.True(run.Press("ThemeView.OnExitTapped"));
 				Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
@@ -179,10 +179,7 @@ namespace TelmeLor.Tests
 		private static GameRun MainMenu(out string folder)
 		{
 			folder = GameRun.NewDataFolder();
-			GameRun run = new GameRun(folder);
-			StartupTests.AnswerLegalPopups(run);
-			Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu" && run.Execute("show").Contains("Theme_kitchen")));
-			return run;
+			return MainMenuTests.MainMenu(folder);
 		}
 
 		/// <summary>Goes (back through the main menu when in a theme) into the theme; returns its screen.</summary>

@@ -194,6 +194,7 @@ namespace UnityEngine
 				return component;
 			}
 
+			int firstNewComponent = go.m_components.Count - 1;
 			int firstNewChild = go.m_transform.m_children.Count;
 			s_buildDepth++;
 			try
@@ -206,7 +207,10 @@ namespace UnityEngine
 			}
 			if (s_buildDepth == 0)
 			{
-				Wake(component);
+				for (int i = firstNewComponent; i < go.m_components.Count; i++)
+				{
+					Wake(go.m_components[i]);
+				}
 				List<Transform> children = go.m_transform.m_children;
 				for (int i = firstNewChild; i < children.Count; i++)
 				{

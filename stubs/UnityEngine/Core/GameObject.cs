@@ -18,10 +18,6 @@ namespace UnityEngine
 		internal int m_fillDepth;
 		internal LinkedListNode<GameObject> m_rootNode;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name) : this(name, null, false, false, false)
 		{
 		}

@@ -52,12 +52,6 @@ namespace UnityEngine
 		// Set by Application.Quit: the host should stop running frames.
 		public static bool QuitRequested { get; internal set; }
 
-		// Input's touches until changed.
-		public static void SetTouches(params Touch[] touches)
-		{
-			Input.s_touches = touches ?? new Touch[0];
-		}
-
 		// A folder under the data folder (the data folder itself for null), created when missing.
 		internal static string DataFolder(string name)
 		{

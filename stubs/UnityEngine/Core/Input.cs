@@ -1,9 +1,9 @@
-// Stand-in for Unity's UnityEngine.Input (engine not available here): no touches unless the host sets them (Host.SetTouches).
+// Stand-in for Unity's UnityEngine.Input (engine not available here): the host has no touch screen: no touches (its `call` presses the handlers).
 namespace UnityEngine
 {
 	public sealed class Input
 	{
-		internal static Touch[] s_touches = new Touch[0];
+		private static readonly Touch[] s_touches = new Touch[0];
 
 		private Input()
 		{

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -16,6 +17,7 @@ namespace UnityEngine
 		private enum Kind
 		{
 			Component,
+			OwnComponent,
 			GameObject,
 			ComponentList,
 			GameObjectList,
@@ -54,6 +56,12 @@ namespace UnityEngine
 						if (value == null)
 						{
 							field.SetValue(component, ChildComponent(owner, field.Name, fill.m_componentType));
+						}
+						break;
+					case Kind.OwnComponent:
+						if (value == null)
+						{
+							field.SetValue(component, owner.AddComponent(fill.m_componentType));
 						}
 						break;
 					case Kind.GameObject:
@@ -179,7 +187,9 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					fill.m_kind = element == null ? Kind.Component : Kind.ComponentList;
+					// A pointer handler that another pointer handler holds sits on its object: the same touch reaches both
+					bool own = typeof(IEventSystemHandler).IsAssignableFrom(type) && typeof(IEventSystemHandler).IsAssignableFrom(target);
+					fill.m_kind = element != null ? Kind.ComponentList : own ? Kind.OwnComponent : Kind.Component;
 				}
 				else if (element != null)
 				{

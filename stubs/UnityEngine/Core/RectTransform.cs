@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public sealed class RectTransform : Transform
 	{
-		internal Vector2 m_anchorMin = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_anchorMax = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_pivot = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_sizeDelta = new Vector2(100f, 100f);
@@ -50,7 +49,6 @@ namespace UnityEngine
 			base.CopyValuesFrom(other);
 			if (other is RectTransform rectTransform)
 			{
-				m_anchorMin = rectTransform.m_anchorMin;
 				m_anchorMax = rectTransform.m_anchorMax;
 				m_pivot = rectTransform.m_pivot;
 				m_sizeDelta = rectTransform.m_sizeDelta;

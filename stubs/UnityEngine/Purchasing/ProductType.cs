@@ -3,7 +3,6 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType
 	{
-		Consumable,
-		NonConsumable
+		Consumable
 	}
 }

@@ -24,14 +24,10 @@ namespace UnityEngine
 			m_Height = size.y;
 		}
 
-		public float width { get { return m_Width; } set { m_Width = value; } }
-		public float height { get { return m_Height; } set { m_Height = value; } }
+		public float width { get { return m_Width; } }
+		public float height { get { return m_Height; } }
 
-		public Vector2 size
-		{
-			get { return new Vector2(m_Width, m_Height); }
-			set { m_Width = value.x; m_Height = value.y; }
-		}
+		public Vector2 size { get { return new Vector2(m_Width, m_Height); } }
 
 		// As Unity: the minimum edges are inside, the maximum edges outside.
 		public bool Contains(Vector3 point)

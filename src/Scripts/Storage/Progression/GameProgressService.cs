@@ -12,6 +12,7 @@ namespace TelmeLor
 	{
 		private const string k_keyThemes = "Themes";
 		private const string k_keyDragTutorial = "DragTutoDone";
+		private const string k_eventPuzzleComplete = "PuzzleComplete";
 
 		private Dictionary<string, ThemeProgressData> m_themes = new Dictionary<string, ThemeProgressData>();
 		private bool m_dragTutorialDone;
@@ -48,6 +49,7 @@ namespace TelmeLor
 		public void SetStickerComplete(string themeName, int stickerIndex)
 		{
 			Theme(themeName).SetStickerComplete(stickerIndex);
+			m_achievementService.LogEvent(k_eventPuzzleComplete);
 			RequestSave();
 		}
 

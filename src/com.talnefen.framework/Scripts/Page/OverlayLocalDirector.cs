@@ -129,12 +129,6 @@ namespace FrameworkOverlay
             page.RequestShow();
         }
 
-        /// <summary>The overlay's back arrow: the device's back button</summary>
-        public void OnBackPressed()
-        {
-            m_inputService.OnBackPressed();
-        }
-
         public void ShowLoading(object requester, bool immediate = false)
         {
             if (m_loadingRequesters.Count == 0)

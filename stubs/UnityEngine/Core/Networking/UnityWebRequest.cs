@@ -15,15 +15,12 @@ namespace UnityEngine.Networking
 			InProgress,
 			Success,
 			ConnectionError,
-			ProtocolError,
-			DataProcessingError
+			ProtocolError
 		}
 
 		private sealed class Response
 		{
-			internal long m_code;
 			internal byte[] m_data;
-			internal string m_error;
 			internal Result m_result;
 		}
 
@@ -48,9 +45,7 @@ namespace UnityEngine.Networking
 		}
 
 		public bool isDone { get; private set; }
-		public string error { get; private set; }
 		public Result result { get; private set; }
-		public long responseCode { get; private set; }
 		public DownloadHandler downloadHandler { get; private set; }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
@@ -76,7 +71,7 @@ namespace UnityEngine.Networking
 				return;
 			}
 			m_cancel.Cancel();
-			Complete(new Response { m_error = "Request aborted", m_result = Result.ConnectionError });
+			Complete(new Response { m_result = Result.ConnectionError });
 		}
 
 		public void Dispose()
@@ -101,7 +96,7 @@ namespace UnityEngine.Networking
 				{
 					request.Complete(request.m_task.IsCompletedSuccessfully
 						? request.m_task.Result
-						: new Response { m_error = "Request aborted", m_result = Result.ConnectionError });
+						: new Response { m_result = Result.ConnectionError });
 				}
 			}
 		}
@@ -109,8 +104,6 @@ namespace UnityEngine.Networking
 		private void Complete(Response response)
 		{
 			s_pending.Remove(this);
-			responseCode = response.m_code;
-			error = response.m_error;
 			result = response.m_result;
 			if (response.m_data != null)
 			{
@@ -129,37 +122,28 @@ namespace UnityEngine.Networking
 		{
 			if (!File.Exists(path))
 			{
-				return new Response { m_error = "Cannot connect to destination host", m_result = Result.ConnectionError };
+				return new Response { m_result = Result.ConnectionError };
 			}
-			return new Response { m_code = 200, m_data = File.ReadAllBytes(path), m_result = Result.Success };
+			return new Response { m_data = File.ReadAllBytes(path), m_result = Result.Success };
 		}
 
 		private static async Task<Response> Fetch(string url, CancellationToken token)
 		{
 			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
 			{
-				return new Response { m_error = "Cannot resolve destination host", m_result = Result.ConnectionError };
+				return new Response { m_result = Result.ConnectionError };
 			}
 			try
 			{
 				using (HttpResponseMessage message = await s_client.GetAsync(uri, token))
 				{
 					byte[] data = await message.Content.ReadAsByteArrayAsync(token);
-					int code = (int)message.StatusCode;
-					if (code >= 400)
-					{
-						return new Response { m_code = code, m_data = data, m_error = "HTTP/1.1 " + code + " " + message.ReasonPhrase, m_result = Result.ProtocolError };
-					}
-					return new Response { m_code = code, m_data = data, m_result = Result.Success };
+					return new Response { m_data = data, m_result = (int)message.StatusCode >= 400 ? Result.ProtocolError : Result.Success };
 				}
-			}
-			catch (OperationCanceledException) when (token.IsCancellationRequested)
-			{
-				return new Response { m_error = "Request aborted", m_result = Result.ConnectionError };
 			}
 			catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException || e is IOException)
 			{
-				return new Response { m_error = "Cannot connect to destination host: " + e.Message, m_result = Result.ConnectionError };
+				return new Response { m_result = Result.ConnectionError };
 			}
 		}
 	}

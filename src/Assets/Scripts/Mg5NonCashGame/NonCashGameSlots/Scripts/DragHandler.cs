@@ -7,7 +7,7 @@ namespace CoreFramework
 	/// <summary>
 	/// Moves its object with the pointer while dragged, kept within bounds of its parent's space
 	/// </summary>
-	public sealed class DragHandler : MonoBehaviour
+	public sealed class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public event Action OnStartMoving;
 		public event Action OnMoving;

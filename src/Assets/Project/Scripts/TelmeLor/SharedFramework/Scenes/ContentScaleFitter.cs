@@ -66,7 +66,7 @@ namespace TelmeLor
 
 						if (currentSize.x > parentSize.x)
 						{
-							currentSize = new Vector2(parentSize.x, parentSize.y / m_aspectRatio);
+							currentSize = new Vector2(parentSize.x, parentSize.x / m_aspectRatio);
 						}
 
 						Vector2 div = currentSize / m_originalSize;
