@@ -66,10 +66,10 @@ namespace Player
 			foreach (GameObject gameObject in Host.Objects.Where(o => o.activeInHierarchy))
 			{
 				builder.Append(PathOf(gameObject.transform));
-				TMP_Text text = Host.ComponentsOf(gameObject).OfType<TMP_Text>().FirstOrDefault();
-				if (text != null && !string.IsNullOrEmpty(text.text))
+				string text = Host.ComponentsOf(gameObject).Select(c => (c as TMP_Text)?.text ?? (c as TMP_InputField)?.text).FirstOrDefault(t => t != null);
+				if (!string.IsNullOrEmpty(text))
 				{
-					builder.Append(": ").Append(text.text);
+					builder.Append(": ").Append(text);
 				}
 				builder.AppendLine();
 			}
