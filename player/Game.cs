@@ -40,7 +40,7 @@ namespace Player
 			Host.Frame(deltaTime);
 		}
 
-		/// <summary>Runs one command line; returns what it prints. `wait` is left to the caller's frame loop.</summary>
+		// Runs one command line; returns what it prints. `wait` is left to the caller's frame loop.
 		public string Execute(string line)
 		{
 			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);

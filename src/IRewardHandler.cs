@@ -1,7 +1,7 @@
 namespace FrameworkOverlay
 {
-	public interface IRewardHandler
-	{
-		void Reward(InventoryItem item);
-	}
+  public interface IRewardHandler
+  {
+    void Reward(InventoryItem item);
+  }
 }

@@ -9,25 +9,19 @@ namespace DG.Tweening
 	{
 		public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
-			TweenerCore<float, float, FloatOptions> tween = new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration,
-				(start, end, t) => start + (end - start) * t);
-			TweenManager.Add(tween);
-			return tween;
+			return TweenManager.Add(new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration,
+				(start, end, t) => start + (end - start) * t));
 		}
 
 		public static TweenerCore<Vector3, Vector3, VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
 		{
-			TweenerCore<Vector3, Vector3, VectorOptions> tween = new TweenerCore<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration,
-				(start, end, t) => start + (end - start) * t);
-			TweenManager.Add(tween);
-			return tween;
+			return TweenManager.Add(new TweenerCore<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration,
+				(start, end, t) => start + (end - start) * t));
 		}
 
 		public static Sequence Sequence()
 		{
-			Sequence sequence = new Sequence();
-			TweenManager.Add(sequence);
-			return sequence;
+			return TweenManager.Add(new Sequence());
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace DG.Tweening.Core
 		private static DOTweenComponent s_component;
 
 		// As DOTween: its updater lives on a "[DOTween]" object made on first use and kept across scenes.
-		internal static void Add(Tween tween)
+		internal static T Add<T>(T tween) where T : Tween
 		{
 			if (s_component == null)
 			{
@@ -19,6 +19,7 @@ namespace DG.Tweening.Core
 				Object.DontDestroyOnLoad(go);
 			}
 			s_tweens.Add(tween);
+			return tween;
 		}
 
 		// Tweens made during this update start on the next one.

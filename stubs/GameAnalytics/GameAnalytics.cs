@@ -1,5 +1,4 @@
-// Stand-in for the GameAnalytics SDK (analytics service not available here): each call is recorded and logged.
-using System.Collections.Generic;
+// Stand-in for the GameAnalytics SDK (analytics service not available here): each call is logged.
 using GameAnalyticsSDK.Setup;
 using UnityEngine;
 
@@ -20,9 +19,6 @@ namespace GameAnalyticsSDK
 
 	public class GameAnalytics : MonoBehaviour
 	{
-		// Every call given to the SDK, in order, e.g. "NewDesignEvent(LevelStart)".
-		public static readonly List<string> Recorded = new List<string>();
-
 		private static Settings s_settings;
 
 		public static Settings SettingsGA
@@ -114,7 +110,6 @@ namespace GameAnalyticsSDK
 
 		private static void Record(string call)
 		{
-			Recorded.Add(call);
 			Debug.Log("GameAnalytics: " + call);
 		}
 	}

@@ -1,12 +1,9 @@
-// Stand-in for the NativeShare plugin (yasirkula; the device's share sheet is not available here): it records and logs each share.
+// Stand-in for the NativeShare plugin (yasirkula; the device's share sheet is not available here): it logs each share.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class NativeShare
 {
-	// Every share handed to the share sheet, in order, e.g. "subject|text|file1,file2".
-	public static readonly List<string> Shared = new List<string>();
-
 	private readonly List<string> m_files = new List<string>();
 	private string m_subject = string.Empty;
 	private string m_text = string.Empty;
@@ -31,8 +28,6 @@ public class NativeShare
 
 	public void Share()
 	{
-		string share = m_subject + "|" + m_text + "|" + string.Join(",", m_files);
-		Shared.Add(share);
-		Debug.Log("NativeShare: " + share);
+		Debug.Log("NativeShare: " + m_subject + "|" + m_text + "|" + string.Join(",", m_files));
 	}
 }

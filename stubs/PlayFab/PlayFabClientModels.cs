@@ -24,7 +24,6 @@ namespace PlayFab.ClientModels
 	{
 		public string PlayFabId;
 		public bool NewlyCreated;
-		public string SessionTicket;
 		public EntityTokenResponse EntityToken;
 	}
 
@@ -39,14 +38,12 @@ namespace PlayFab.ClientModels
 
 	public class UserAccountInfo
 	{
-		public string PlayFabId;
 		public UserTitleInfo TitleInfo;
 	}
 
 	public class UserTitleInfo
 	{
 		public string DisplayName;
-		public EntityKey TitlePlayerAccount;
 	}
 
 	public class ExecuteCloudScriptRequest

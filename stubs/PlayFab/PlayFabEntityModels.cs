@@ -89,7 +89,5 @@ namespace PlayFab.EntityModels
 	{
 		public string Checksum;
 		public string DownloadUrl;
-		public string FileName;
-		public int Size;
 	}
 }

@@ -3,7 +3,6 @@ namespace PlayFab
 {
 	public enum PlayFabErrorCode
 	{
-		Unknown,
 		ConnectionError,
 		InvalidParams,
 		AccountNotFound,
@@ -11,8 +10,7 @@ namespace PlayFab
 		NotAuthorized,
 		NameNotAvailable,
 		EntityFileOperationPending,
-		InvalidReceipt,
-		ServiceUnavailable
+		InvalidReceipt
 	}
 
 	public class PlayFabError

@@ -44,7 +44,6 @@ namespace PlayFab.Internal
 		private sealed class StoredFile
 		{
 			public string Checksum;
-			public int Size;
 		}
 
 		private sealed class Entity
@@ -105,15 +104,7 @@ namespace PlayFab.Internal
 				{
 					throw new Failure(PlayFabErrorCode.AccountNotFound, "User not found");
 				}
-				account = new Account
-				{
-					PlayFabId = NewId(),
-					TitlePlayerAccountId = NewId(),
-					CustomId = request.CustomId
-				};
-				s_state.Accounts.Add(account);
-				s_state.Entities.Add(EntityName(EntityTypes.master_player_account, account.PlayFabId), new Entity());
-				s_state.Entities.Add(EntityName(EntityTypes.title_player_account, account.TitlePlayerAccountId), new Entity());
+				account = AddAccount(NewId(), request.CustomId);
 				Save();
 				created = true;
 			}
@@ -123,14 +114,13 @@ namespace PlayFab.Internal
 			{
 				PlayFabId = account.PlayFabId,
 				NewlyCreated = created,
-				SessionTicket = account.PlayFabId + "-" + NewId() + NewId(),
 				EntityToken = new EntityTokenResponse { Entity = TitlePlayerAccount(account) }
 			};
 		}
 
 		internal static GetAccountInfoResult GetAccountInfo()
 		{
-			return new GetAccountInfoResult { AccountInfo = AccountInfo(s_loggedIn) };
+			return new GetAccountInfoResult { AccountInfo = new UserAccountInfo { TitleInfo = new UserTitleInfo { DisplayName = s_loggedIn.DisplayName } } };
 		}
 
 		internal static UpdateUserTitleDisplayNameResult UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request)
@@ -162,26 +152,19 @@ namespace PlayFab.Internal
 			Load();
 			if (!s_state.Accounts.Exists(a => a.PlayFabId == friendPlayFabId))
 			{
-				Account friend = new Account { PlayFabId = friendPlayFabId, TitlePlayerAccountId = NewId(), CustomId = friendPlayFabId };
-				s_state.Accounts.Add(friend);
-				s_state.Entities.Add(EntityName(EntityTypes.master_player_account, friend.PlayFabId), new Entity());
-				s_state.Entities.Add(EntityName(EntityTypes.title_player_account, friend.TitlePlayerAccountId), new Entity());
+				AddAccount(friendPlayFabId, friendPlayFabId);
 			}
 			s_loggedIn.Friends.Add(new Friend { FriendPlayFabId = friendPlayFabId, Tags = new List<string>(tags) });
 			Save();
 		}
 
-		private static UserAccountInfo AccountInfo(Account account)
+		private static Account AddAccount(string playFabId, string customId)
 		{
-			return new UserAccountInfo
-			{
-				PlayFabId = account.PlayFabId,
-				TitleInfo = new UserTitleInfo
-				{
-					DisplayName = account.DisplayName,
-					TitlePlayerAccount = TitlePlayerAccount(account)
-				}
-			};
+			Account account = new Account { PlayFabId = playFabId, TitlePlayerAccountId = NewId(), CustomId = customId };
+			s_state.Accounts.Add(account);
+			s_state.Entities.Add(EntityName(EntityTypes.master_player_account, account.PlayFabId), new Entity());
+			s_state.Entities.Add(EntityName(EntityTypes.title_player_account, account.TitlePlayerAccountId), new Entity());
+			return account;
 		}
 
 		private static EntityKey TitlePlayerAccount(Account account)
@@ -251,8 +234,7 @@ namespace PlayFab.Internal
 		internal static InitiateFileUploadsResponse InitiateFileUploads(InitiateFileUploadsRequest request)
 		{
 			EntityKey key = KeyOrCaller(request.Entity);
-			Entity entity = OwnEntity(key);
-			CheckFileNames(request.FileNames);
+			Entity entity = OwnFiles(key, request.FileNames);
 			if (entity.PendingUploads.Count > 0)
 			{
 				throw new Failure(PlayFabErrorCode.EntityFileOperationPending, "A file operation is already pending for this entity");
@@ -273,8 +255,7 @@ namespace PlayFab.Internal
 		internal static FinalizeFileUploadsResponse FinalizeFileUploads(FinalizeFileUploadsRequest request)
 		{
 			EntityKey key = KeyOrCaller(request.Entity);
-			Entity entity = OwnEntity(key);
-			CheckFileNames(request.FileNames);
+			Entity entity = OwnFiles(key, request.FileNames);
 			CheckPending(entity, request.FileNames);
 			foreach (string fileName in request.FileNames)
 			{
@@ -287,12 +268,7 @@ namespace PlayFab.Internal
 			{
 				string path = FilePath(key, fileName);
 				File.Move(PendingPath(key, fileName), path, true);
-				byte[] content = File.ReadAllBytes(path);
-				entity.Files[fileName] = new StoredFile
-				{
-					Checksum = Convert.ToHexString(MD5.HashData(content)).ToLowerInvariant(),
-					Size = content.Length
-				};
+				entity.Files[fileName] = new StoredFile { Checksum = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(path))).ToLowerInvariant() };
 				entity.PendingUploads.Remove(fileName);
 			}
 			Save();
@@ -302,8 +278,7 @@ namespace PlayFab.Internal
 		internal static AbortFileUploadsResponse AbortFileUploads(AbortFileUploadsRequest request)
 		{
 			EntityKey key = KeyOrCaller(request.Entity);
-			Entity entity = OwnEntity(key);
-			CheckFileNames(request.FileNames);
+			Entity entity = OwnFiles(key, request.FileNames);
 			CheckPending(entity, request.FileNames);
 			foreach (string fileName in request.FileNames)
 			{
@@ -332,13 +307,7 @@ namespace PlayFab.Internal
 			Dictionary<string, GetFileMetadata> metadata = new Dictionary<string, GetFileMetadata>();
 			foreach (KeyValuePair<string, StoredFile> file in entity.Files)
 			{
-				metadata.Add(file.Key, new GetFileMetadata
-				{
-					Checksum = file.Value.Checksum,
-					DownloadUrl = new Uri(FilePath(key, file.Key)).AbsoluteUri,
-					FileName = file.Key,
-					Size = file.Value.Size
-				});
+				metadata.Add(file.Key, new GetFileMetadata { Checksum = file.Value.Checksum, DownloadUrl = new Uri(FilePath(key, file.Key)).AbsoluteUri });
 			}
 			return new GetFilesResponse { Metadata = metadata };
 		}
@@ -375,8 +344,10 @@ namespace PlayFab.Internal
 			return entity;
 		}
 
-		private static void CheckFileNames(List<string> fileNames)
+		// The logged-in player's own entity, whose files those names may be.
+		private static Entity OwnFiles(EntityKey key, List<string> fileNames)
 		{
+			Entity entity = OwnEntity(key);
 			if (fileNames == null || fileNames.Count == 0)
 			{
 				throw new Failure(PlayFabErrorCode.InvalidParams, "FileNames are required");
@@ -388,6 +359,7 @@ namespace PlayFab.Internal
 					throw new Failure(PlayFabErrorCode.InvalidParams, "Invalid file name: " + fileName);
 				}
 			}
+			return entity;
 		}
 
 		private static string EntityName(EntityTypes type, string id)

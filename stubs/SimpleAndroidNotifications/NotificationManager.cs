@@ -7,48 +7,30 @@ namespace Assets.SimpleAndroidNotifications
 {
 	public static class NotificationManager
 	{
-		public sealed class ScheduledNotification
-		{
-			public int Id;
-			public TimeSpan Delay;
-			public string Title;
-			public string Message;
-			public Color SmallIconColor;
-			public NotificationIcon SmallIcon;
-		}
-
 		public static string MainActivityClassName = "com.unity3d.player.UnityPlayerActivity";
 
-		// The notifications scheduled and not cancelled, in order.
-		public static readonly List<ScheduledNotification> Scheduled = new List<ScheduledNotification>();
+		// The ids of the notifications scheduled and not cancelled, in order.
+		public static readonly List<int> Scheduled = new List<int>();
 
 		private static readonly System.Random s_random = new System.Random();
 
-		public static int SendWithAppIcon(TimeSpan delay, string title, string message, Color smallIconColor, NotificationIcon smallIcon = NotificationIcon.Bell)
+		public static int SendWithAppIcon(TimeSpan delay, string title, string message, Color smallIconColor, NotificationIcon smallIcon)
 		{
 			int id;
 			do
 			{
 				id = s_random.Next(1, int.MaxValue);
 			}
-			while (Scheduled.Exists(n => n.Id == id));
+			while (Scheduled.Contains(id));
 
-			Scheduled.Add(new ScheduledNotification
-			{
-				Id = id,
-				Delay = delay,
-				Title = title,
-				Message = message,
-				SmallIconColor = smallIconColor,
-				SmallIcon = smallIcon
-			});
+			Scheduled.Add(id);
 			Debug.Log($"Notification {id} scheduled in {delay}: {title} - {message}");
 			return id;
 		}
 
 		public static void Cancel(int id)
 		{
-			Scheduled.RemoveAll(n => n.Id == id);
+			Scheduled.Remove(id);
 			Debug.Log($"Notification {id} cancelled");
 		}
 

@@ -103,7 +103,8 @@ namespace TelmeLor.Tests
 			m_context.Unload();
 		}
 
-		private Type Type(string name)
+		/// <summary>A type of this start's own assemblies (the game, the player and the stand-ins).</summary>
+		public Type Type(string name)
 		{
 			return m_context.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
 		}

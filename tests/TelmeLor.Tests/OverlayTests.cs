@@ -1,13 +1,9 @@
-using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
 using Xunit;
 
 namespace TelmeLor.Tests
 {
 	public class OverlayTests
 	{
-		private const string k_ready = "m_hintPurchaseText[0]: 10 hints for 15 credits";
 		private const string k_friendID = "0123456789ABCDEF";
 		private const string k_requestID = "FEDCBA9876543210";
 
@@ -38,7 +34,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void GamesListTheVisibleGamesAndADetailOpensItsStoreAndCrossPromo()
 		{
-			using (GameRun run = MainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				Shows(run, "CrossPromoView/m_gameItem/m_name: ");
 				Assert.DoesNotContain("CrossPromoView/m_gameItem/m_name: TelmeLor", run.Execute("show"));
@@ -63,7 +59,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void FriendsShowTheServerFriendsAddByCodeAnswerRequestsAndOpenAProfile()
 		{
-			using (GameRun run = MainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				AddFriend(run, k_friendID);
 				AddFriend(run, k_requestID, "request");
@@ -99,7 +95,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void ProfileChecksAndSavesTheNameSavesThePictureAndSwitchesLanguage()
 		{
-			using (GameRun run = MainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				Open(run, "Profile");
 				Shows(run, "m_googleStateComponent/signedout");
@@ -140,7 +136,7 @@ namespace TelmeLor.Tests
 		public void AchievementsAdvanceWithTheirEventsShowAToastAndTheirPage()
 		{
 			string folder = GameRun.NewDataFolder();
-			using (GameRun run = MainMenu(folder))
+			using (GameRun run = MainMenuTests.MainMenu(folder))
 			{
 				dynamic achievements = run.Service("FrameworkOverlay.AchievementService");
 				Assert.True(run.WaitUntil(() => (bool)achievements.m_achievementsUpdated));
@@ -168,9 +164,8 @@ namespace TelmeLor.Tests
 				Assert.True(run.WaitUntil(() => (int)bank.GetBalance("credits") == 3 && (int)bank.GetBalance("AP") == 4));
 			}
 
-			using (GameRun run = new GameRun(folder))
+			using (GameRun run = MainMenuTests.MainMenu(folder, firstStart: false))
 			{
-				Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
 				dynamic achievements = run.Service("FrameworkOverlay.AchievementService");
 				Assert.True(run.WaitUntil(() => (bool)achievements.m_achievementsUpdated));
 				Assert.True((bool)achievements.IsAchievementUnlocked(0));
@@ -181,7 +176,7 @@ namespace TelmeLor.Tests
 		[Fact]
 		public void AchievementProgressCountsRepetitionsAndMatchesValues()
 		{
-			using (GameRun run = MainMenu())
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
 				dynamic achievements = run.Service("FrameworkOverlay.AchievementService");
 				Assert.True(run.WaitUntil(() => (bool)achievements.m_achievementsUpdated));
@@ -199,17 +194,9 @@ namespace TelmeLor.Tests
 			}
 		}
 
-		private static GameRun MainMenu(string folder = null)
-		{
-			GameRun run = new GameRun(folder ?? GameRun.NewDataFolder());
-			StartupTests.AnswerLegalPopups(run);
-			Shows(run, k_ready);
-			return run;
-		}
-
 		private static GameRun Overlay()
 		{
-			GameRun run = MainMenu();
+			GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder());
 			Assert.True(run.Press("MainMenuView.OnOverlayPressed"));
 			Shows(run, "m_gamesHolder/PicrossPark");
 			return run;
@@ -231,9 +218,7 @@ namespace TelmeLor.Tests
 		// The PlayFab stand-in's hook: the logged-in account gets a friend, as the server's friend functions would give
 		private static void AddFriend(GameRun run, string friendID, params string[] tags)
 		{
-			Assembly game = ((object)run.Service("FrameworkOverlay.FriendsService")).GetType().Assembly;
-			Assembly stubs = AssemblyLoadContext.GetLoadContext(game).Assemblies.First(a => a.GetName().Name == "Stubs");
-			stubs.GetType("PlayFab.PlayFabStandIn").GetMethod("AddFriend").Invoke(null, new object[] { friendID, tags });
+			run.Type("PlayFab.PlayFabStandIn").GetMethod("AddFriend").Invoke(null, new object[] { friendID, tags });
 		}
 	}
 }

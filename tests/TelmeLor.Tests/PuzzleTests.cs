@@ -212,11 +212,7 @@ namespace TelmeLor.Tests
 		// Starts the game on the folder, opens the hall's first puzzle and, unless asked not to, pages through the tutorial
 		private static GameRun OpenPuzzle(string folder, bool firstStart = true, bool tutorial = true)
 		{
-			GameRun run = new GameRun(folder);
-			if (firstStart)
-			{
-				StartupTests.AnswerLegalPopups(run);
-			}
+			GameRun run = MainMenuTests.MainMenu(folder, firstStart);
 			Assert.True(run.Press("ThemeButtonView@Theme_hall.OnTapped"));
 			Assert.True(run.Press("PuzzleButtonView@LinkPix_hall_1.OnTapped"));
 			Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_cellPrefab_24")));

@@ -113,7 +113,7 @@ namespace TelmeLor.Tests
 			{
 				// Held by a main menu object, its scene set to the shop as the scene file would
 				dynamic menu = ((IEnumerable<object>)run.GetStatic("UnityEngine.Host", "Objects")).Cast<dynamic>().First(o => o.name == "m_mainMenuView");
-				Type type = ((object)run.Service("CoreFramework.SceneService")).GetType().Assembly.GetType("TelmeLor.SceneChangeButton");
+				Type type = run.Type("TelmeLor.SceneChangeButton");
 				FieldInfo scene = type.GetField("m_sceneEnum", BindingFlags.NonPublic | BindingFlags.Instance);
 				scene.SetValue(menu.AddComponent(type), Enum.Parse(scene.FieldType, "Shop"));
 

@@ -15,14 +15,9 @@ namespace CoreFramework
 
 		private static readonly List<Service> s_services = new List<Service>();
 		private static readonly FactorySupplier s_factorySupplier = new FactorySupplier(null);
-		private static Action s_readyCallbacks;
+		private static readonly Callback s_onReady = new Callback();
 		private static GlobalDirectorRunner s_runner;
-
-		public static bool IsReady
-		{
-			get;
-			private set;
-		}
+		private static bool s_ready;
 
 		public static T Service<T>() where T : Service
 		{
@@ -56,7 +51,7 @@ namespace CoreFramework
 			s_services.Add(service);
 			GetRunner();
 
-			if (IsReady)
+			if (s_ready)
 			{
 				InitialiseService(service);
 			}
@@ -75,26 +70,13 @@ namespace CoreFramework
 			}
 
 			s_factorySupplier.CompleteInitialisation();
-
-			if (!IsReady)
-			{
-				IsReady = true;
-				Action callbacks = s_readyCallbacks;
-				s_readyCallbacks = null;
-				callbacks.SafeInvoke();
-			}
+			s_ready = true;
+			s_onReady.SafeInvoke();
 		}
 
 		public static void CallWhenReady(Action callback)
 		{
-			if (IsReady)
-			{
-				callback.SafeInvoke();
-			}
-			else
-			{
-				s_readyCallbacks += callback;
-			}
+			s_onReady.CallWhenTriggered(callback);
 		}
 
 		public static Coroutine WaitFor(float seconds, Action callback)
@@ -119,7 +101,7 @@ namespace CoreFramework
 
 		internal static void UpdateServices()
 		{
-			if (!IsReady)
+			if (!s_ready)
 			{
 				return;
 			}

@@ -162,6 +162,16 @@ namespace CoreFramework.Json
 			}
 		}
 
+		public static float AsFloat(this object data)
+		{
+			if (data is string text)
+			{
+				return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
+			}
+
+			return data == null ? 0.0f : Convert.ToSingle(data, CultureInfo.InvariantCulture);
+		}
+
 		public static DateTime AsDateTime(object data)
 		{
 			if (data is DateTime date)
@@ -185,12 +195,7 @@ namespace CoreFramework.Json
 
 		public static T AsEnum<T>(object data) where T : struct
 		{
-			if (data is string text)
-			{
-				return (T)Enum.Parse(typeof(T), text, true);
-			}
-
-			return (T)Enum.ToObject(typeof(T), Convert.ToInt64(data, CultureInfo.InvariantCulture));
+			return ConvertTo<T>(data);
 		}
 
 		public static List<T> AsList<T>(this object data)
@@ -277,16 +282,6 @@ namespace CoreFramework.Json
 		#endregion
 
 		#region Private
-
-		private static float AsFloat(object data)
-		{
-			if (data is string text)
-			{
-				return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
-			}
-
-			return data == null ? 0.0f : Convert.ToSingle(data, CultureInfo.InvariantCulture);
-		}
 
 		private static T ConvertTo<T>(object item)
 		{

@@ -20,9 +20,7 @@ namespace CoreFramework
 
 		public T GetItem(string id)
 		{
-			T item;
-			m_items.TryGetValue(id, out item);
-			return item;
+			return m_items.GetValueOrDefault(id);
 		}
 
 		public List<T> GetAllItems()

@@ -15,10 +15,7 @@ namespace CoreFramework
 
 		public void RegisterCaching(ISavable savable)
 		{
-			if (!m_savables.Contains(savable))
-			{
-				m_savables.Add(savable);
-			}
+			m_savables.AddUnique(savable);
 		}
 
 		public void Save(ISavable savable)

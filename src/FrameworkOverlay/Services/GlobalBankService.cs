@@ -25,7 +25,7 @@ namespace FrameworkOverlay
 		public void RetrieveConversionRate(string currencyID, Action<float> callback)
 		{
 			m_serverDataService.RetrieveTitleData(k_keyConversionRates,
-				(rates) => callback.SafeInvoke(Convert.ToSingle(rates.GetValueOrDefault(currencyID, 0.0))),
+				(rates) => callback.SafeInvoke(rates.GetValue(currencyID).AsFloat()),
 				() => callback.SafeInvoke(0.0f));
 		}
 

@@ -7,8 +7,6 @@ namespace FrameworkOverlay
 	/// </summary>
 	public static class LocalisationExtension
 	{
-		private const string k_categoryGames = "Games";
-
 		public static string Localise(this string textID)
 		{
 			return GlobalDirector.Service<LocalisationService>().GetText(textID);
@@ -27,7 +25,7 @@ namespace FrameworkOverlay
 
 		public static string LocaliseGames(string textID)
 		{
-			return GlobalDirector.Service<LocalisationService>().GetText(k_categoryGames, textID);
+			return GlobalDirector.Service<LocalisationService>().GetText(LocalisationService.k_categoryGames, textID);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace FrameworkOverlay
 		private const string k_pathFormat = "Localisation/{0}/{1}";
 		private const string k_categoryFramework = "Framework";
 		private const string k_categoryGame = "Game";
-		private const string k_categoryGames = "Games";
+		public const string k_categoryGames = "Games";
 
 		private readonly string[] k_categories = { k_categoryFramework, k_categoryGame, k_categoryGames };
 
@@ -57,13 +57,7 @@ namespace FrameworkOverlay
 
 		public string GetText(string category, string textID)
 		{
-			object text;
-			if (GetCategory(category).TryGetValue(textID, out text))
-			{
-				return text.AsString();
-			}
-
-			return textID;
+			return GetCategory(category).GetValueOrDefault(textID, textID).AsString();
 		}
 
 		public string GetFrameworkText(string textID)

@@ -30,14 +30,7 @@ namespace FrameworkOverlay
 		{
 			m_cloudScriptService.ImmediateCloudScript("getMessages", null, (dictionary) =>
 			{
-				m_messages = new List<Dictionary<string, object>>();
-				if (dictionary != null)
-				{
-					foreach (object message in dictionary.GetValueOrDefault(k_keyMessages, null).AsList<object>())
-					{
-						m_messages.Add(message.AsDictionary());
-					}
-				}
+				m_messages = dictionary?.GetValue(k_keyMessages).AsList<Dictionary<string, object>>() ?? new List<Dictionary<string, object>>();
 				callback.SafeInvoke(m_messages.Count);
 			},
 			() => callback.SafeInvoke(m_messages.Count));

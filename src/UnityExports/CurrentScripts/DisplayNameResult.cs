@@ -1,11 +1,11 @@
 namespace FrameworkOverlay
 {
-	/// <summary>
-	/// Outcome of changing the player's display name
-	/// </summary>
-	public enum DisplayNameResult
-	{
-		Success,
-		Error
-	}
+    /// <summary>
+    /// Outcome of changing the player's display name
+    /// </summary>
+    public enum DisplayNameResult
+    {
+        Success,
+        Error
+    }
 }

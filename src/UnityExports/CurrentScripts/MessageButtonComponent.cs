@@ -1,7 +1,7 @@
+using CoreFramework;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using CoreFramework;
 
 namespace FrameworkOverlay
 {
@@ -10,10 +10,14 @@ namespace FrameworkOverlay
     /// </summary>
     public class MessageButtonComponent : MonoBehaviour
     {
-        [SerializeField]    Button              m_button            = null;
-        [SerializeField]    TextMeshProUGUI     m_amountText        = null;
+        [SerializeField]
+        private Button m_button = null;
 
-        public void Initialise(int messageAmount) {
+        [SerializeField]
+        private TextMeshProUGUI m_amountText = null;
+
+        public void Initialise(int messageAmount)
+        {
             m_amountText.SafeText(messageAmount.ToString());
             m_button.interactable = messageAmount > 0;
         }

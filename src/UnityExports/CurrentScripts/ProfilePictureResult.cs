@@ -1,11 +1,11 @@
 namespace FrameworkOverlay
 {
-	/// <summary>
-	/// Outcome of changing the player's profile picture
-	/// </summary>
-	public enum ProfilePictureResult
-	{
-		Success,
-		Error
-	}
+    /// <summary>
+    /// Outcome of changing the player's profile picture
+    /// </summary>
+    public enum ProfilePictureResult
+    {
+        Success,
+        Error
+    }
 }

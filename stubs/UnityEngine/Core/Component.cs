@@ -41,10 +41,5 @@ namespace UnityEngine
 		{
 			return m_gameObject.GetComponentInChildren<T>();
 		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return m_gameObject.GetComponentInChildren<T>(includeInactive);
-		}
 	}
 }

@@ -9,11 +9,6 @@ namespace UnityEngine
 	{
 		private static readonly List<Coroutine> s_running = new List<Coroutine>();
 
-		internal static int Count
-		{
-			get { return s_running.Count; }
-		}
-
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			Coroutine coroutine = new Coroutine(owner, routine);
@@ -47,21 +42,6 @@ namespace UnityEngine
 					}
 				}
 				coroutine.m_waiters = null;
-			}
-		}
-
-		internal static void StopRoutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			if (owner.m_coroutineCount == 0)
-			{
-				return;
-			}
-			foreach (Coroutine coroutine in s_running.ToArray())
-			{
-				if (coroutine.m_owner == owner && coroutine.m_routine == routine)
-				{
-					Stop(coroutine);
-				}
 			}
 		}
 
@@ -128,7 +108,7 @@ namespace UnityEngine
 						resume = !endOfFrame && Time.s_now >= coroutine.m_resumeTime - 1e-6;
 						break;
 					case Coroutine.Wait.Operation:
-						resume = !endOfFrame && coroutine.m_operation.isDone;
+						resume = !endOfFrame && coroutine.m_operation.m_isDone;
 						break;
 					case Coroutine.Wait.EndOfFrame:
 						resume = endOfFrame;
@@ -196,7 +176,7 @@ namespace UnityEngine
 				}
 				if (yielded is AsyncOperation operation)
 				{
-					if (operation.isDone)
+					if (operation.m_isDone)
 					{
 						continue;
 					}

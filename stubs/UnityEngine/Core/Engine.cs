@@ -432,20 +432,20 @@ namespace UnityEngine
 
 		// ---- Queries ----
 
-		// Every live scene object, depth first from the roots (only active ones when asked).
-		internal static List<GameObject> SceneObjects(bool activeOnly)
+		// Every live scene object, depth first from the roots.
+		internal static List<GameObject> SceneObjects()
 		{
 			List<GameObject> result = new List<GameObject>();
 			foreach (GameObject root in s_roots)
 			{
-				Collect(root, activeOnly, result);
+				Collect(root, result);
 			}
 			return result;
 		}
 
-		private static void Collect(GameObject go, bool activeOnly, List<GameObject> result)
+		private static void Collect(GameObject go, List<GameObject> result)
 		{
-			if (go.m_destroyed || activeOnly && !go.m_activeSelf)
+			if (go.m_destroyed)
 			{
 				return;
 			}
@@ -453,7 +453,7 @@ namespace UnityEngine
 			List<Transform> children = go.m_transform.m_children;
 			for (int i = 0; i < children.Count; i++)
 			{
-				Collect(children[i].m_gameObject, activeOnly, result);
+				Collect(children[i].m_gameObject, result);
 			}
 		}
 

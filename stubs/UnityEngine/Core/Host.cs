@@ -11,7 +11,7 @@ namespace UnityEngine
 		public static string DataPath { get; set; } = "./save";
 
 		// Where Resources.Load looks (the build copies src/Assets/Resources there).
-		public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		internal static string ResourcesPath { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		// A scene: one root object per type, named after it, holding that component (its serialized fields filled).
 		public static void RegisterScene(string name, params Type[] rootComponents)
@@ -34,7 +34,7 @@ namespace UnityEngine
 		// Every live scene object (DontDestroyOnLoad ones too, prefab assets not), depth first in hierarchy order.
 		public static IEnumerable<GameObject> Objects
 		{
-			get { return Engine.SceneObjects(false); }
+			get { return Engine.SceneObjects(); }
 		}
 
 		// The object's components (its Transform first); never adds one.

@@ -35,10 +35,5 @@ namespace UnityEngine
 				Coroutines.Stop(routine);
 			}
 		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.StopRoutine(this, routine);
-		}
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Object (engine not available here): names, Instantiate, Destroy and "destroyed equals null".
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class Object
@@ -99,27 +97,6 @@ namespace UnityEngine
 				return;
 			}
 			go.m_transform.RootTransform().m_gameObject.m_dontDestroyOnLoad = true;
-		}
-
-		// As Unity: an active, enabled-or-not component of type T on a live scene object; null when there is none.
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (GameObject go in Engine.SceneObjects(true))
-			{
-				if (go is T asT)
-				{
-					return asT;
-				}
-				List<Component> components = go.m_components;
-				for (int i = 0; i < components.Count; i++)
-				{
-					if (components[i] is T found && !components[i].m_destroyed)
-					{
-						return found;
-					}
-				}
-			}
-			return null;
 		}
 	}
 }

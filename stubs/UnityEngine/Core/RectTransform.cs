@@ -34,10 +34,11 @@ namespace UnityEngine
 		{
 			Vector3 origin = position;
 			Vector3 scale = LossyScale();
-			float left = -m_pivot.x * m_sizeDelta.x;
-			float bottom = -m_pivot.y * m_sizeDelta.y;
-			float right = left + m_sizeDelta.x;
-			float top = bottom + m_sizeDelta.y;
+			Rect local = rect;
+			float left = local.m_XMin;
+			float bottom = local.m_YMin;
+			float right = left + local.m_Width;
+			float top = bottom + local.m_Height;
 			fourCornersArray[0] = origin + Multiply(scale, new Vector3(left, bottom, 0f));
 			fourCornersArray[1] = origin + Multiply(scale, new Vector3(left, top, 0f));
 			fourCornersArray[2] = origin + Multiply(scale, new Vector3(right, top, 0f));

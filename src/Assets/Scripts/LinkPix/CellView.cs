@@ -127,19 +127,13 @@ namespace LinkPix
 			m_backgroundImage.color = m_completedColour;
 			m_numberText.color = m_selectedNumberColour;
 
-			StopTween();
 			if (animate)
 			{
-				transform.localScale = Vector3.one * k_completeStartScale;
-				m_tween = DOTween.To(() => transform.localScale, (scale) => transform.localScale = scale, Vector3.one, k_completeDuration)
-					.OnComplete(() =>
-					{
-						m_tween = null;
-						onComplete.SafeInvoke();
-					});
+				ScaleTo(Vector3.one * k_completeStartScale, Vector3.one, k_completeDuration, onComplete);
 			}
 			else
 			{
+				StopTween();
 				transform.localScale = Vector3.one;
 				onComplete.SafeInvoke();
 			}
@@ -267,21 +261,22 @@ namespace LinkPix
 			m_highlightImage.enabled = enabled;
 		}
 
-		private void ScaleTo(Vector3 from, Vector3 to, float duration)
+		private void ScaleTo(Vector3 from, Vector3 to, float duration, Action onComplete = null)
 		{
 			StopTween();
 			transform.localScale = from;
 			m_tween = DOTween.To(() => transform.localScale, (scale) => transform.localScale = scale, to, duration)
-				.OnComplete(() => m_tween = null);
+				.OnComplete(() =>
+				{
+					m_tween = null;
+					onComplete.SafeInvoke();
+				});
 		}
 
 		private void StopTween()
 		{
-			if (m_tween != null)
-			{
-				m_tween.Kill();
-				m_tween = null;
-			}
+			m_tween.Stop(false);
+			m_tween = null;
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CoreFramework;
 
 namespace FrameworkOverlay
 {
@@ -11,7 +12,7 @@ namespace FrameworkOverlay
 
 		public int GetCostAmount(string currencyID)
 		{
-			return m_currencies.ContainsKey(currencyID) ? m_currencies[currencyID] : 0;
+			return m_currencies.GetValueOrDefault(currencyID);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CoreFramework;
 
 namespace FrameworkOverlay
 {
@@ -17,7 +18,7 @@ namespace FrameworkOverlay
 
 		public int GetCurrencyAmount(string currencyID)
 		{
-			return m_currencies.ContainsKey(currencyID) ? m_currencies[currencyID] : 0;
+			return m_currencies.GetValueOrDefault(currencyID);
 		}
 	}
 }

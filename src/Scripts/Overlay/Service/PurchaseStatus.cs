@@ -1,14 +1,14 @@
 namespace FrameworkOverlay
 {
-	/// <summary>
-	/// The outcome of an in-app purchase
-	/// </summary>
-	public enum PurchaseStatus
-	{
-		Success,
-		Failed,
-		InvalidReceipt,
-		NotInitialised,
-		Unknown
-	}
+    /// <summary>
+    /// The outcome of an in-app purchase
+    /// </summary>
+    public enum PurchaseStatus
+    {
+        Success,
+        Failed,
+        InvalidReceipt,
+        NotInitialised,
+        Unknown
+    }
 }

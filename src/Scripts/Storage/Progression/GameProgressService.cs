@@ -15,13 +15,12 @@ namespace TelmeLor
 		private const string k_eventPuzzleComplete = "PuzzleComplete";
 
 		private Dictionary<string, ThemeProgressData> m_themes = new Dictionary<string, ThemeProgressData>();
-		private bool m_dragTutorialDone;
 
-		public bool DragTutorialDone { get { return m_dragTutorialDone; } }
+		public bool DragTutorialDone { get; private set; }
 
 		public void SetDragTutorialCompleted()
 		{
-			m_dragTutorialDone = true;
+			DragTutorialDone = true;
 			RequestSave();
 		}
 
@@ -94,13 +93,13 @@ namespace TelmeLor
 			return new JsonDictionary
 			{
 				{ k_keyThemes, new List<ThemeProgressData>(m_themes.Values).SerializeListOfSerializables() },
-				{ k_keyDragTutorial, m_dragTutorialDone }
+				{ k_keyDragTutorial, DragTutorialDone }
 			};
 		}
 
 		protected override void DeserializeInternal(Dictionary<string, object> jsonData)
 		{
-			m_dragTutorialDone = jsonData.GetValueOrDefault(k_keyDragTutorial, false).AsBool();
+			DragTutorialDone = jsonData.GetValueOrDefault(k_keyDragTutorial, false).AsBool();
 			foreach (object themeData in jsonData.GetValueOrDefault(k_keyThemes, null).AsList<object>())
 			{
 				ThemeProgressData theme = new ThemeProgressData(null);
@@ -112,7 +111,7 @@ namespace TelmeLor
 		protected override void ClearInternal()
 		{
 			m_themes.Clear();
-			m_dragTutorialDone = false;
+			DragTutorialDone = false;
 		}
 	}
 }

@@ -111,12 +111,7 @@ namespace FrameworkOverlay
             base.OnDestroy();
         }
 
-        public void RequestPageChange(PageType pageType)
-        {
-            RequestPageChange(pageType, null);
-        }
-
-        public void RequestPageChange(PageType pageType, object data)
+        public void RequestPageChange(PageType pageType, object data = null)
         {
             PageController page = m_pages[pageType];
             if (m_currentPage != null && m_currentPage != page)

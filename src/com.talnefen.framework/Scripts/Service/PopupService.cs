@@ -160,16 +160,13 @@ namespace CoreFramework
             UnityEngine.Object.Destroy(popup.gameObject);
             popup.CompleteDismiss();
 
-            if (toastIndex >= 0)
-            {
-                if (toastIndex == 0 && m_toasts.Count > 0)
-                {
-                    ShowToast(m_toasts[0]);
-                }
-            }
-            else
+            if (toastIndex < 0)
             {
                 ShowNext();
+            }
+            else if (toastIndex == 0 && m_toasts.Count > 0)
+            {
+                ShowToast(m_toasts[0]);
             }
         }
 

@@ -44,7 +44,6 @@ namespace UnityEngine.Networking
 			return new UnityWebRequest(url);
 		}
 
-		public bool isDone { get; private set; }
 		public Result result { get; private set; }
 		public DownloadHandler downloadHandler { get; private set; }
 
@@ -54,7 +53,7 @@ namespace UnityEngine.Networking
 			{
 				throw new InvalidOperationException("UnityWebRequest has already been sent; its state cannot be changed");
 			}
-			m_operation = new UnityWebRequestAsyncOperation(this);
+			m_operation = new UnityWebRequestAsyncOperation();
 			m_cancel = new CancellationTokenSource();
 			CancellationToken token = m_cancel.Token;
 			string url = m_url;
@@ -66,7 +65,7 @@ namespace UnityEngine.Networking
 
 		public void Abort()
 		{
-			if (isDone || m_task == null)
+			if (m_task == null || m_operation.m_isDone)
 			{
 				return;
 			}
@@ -76,7 +75,7 @@ namespace UnityEngine.Networking
 
 		public void Dispose()
 		{
-			if (!isDone && m_task != null)
+			if (m_task != null && !m_operation.m_isDone)
 			{
 				m_cancel.Cancel();
 				s_pending.Remove(this);
@@ -109,7 +108,6 @@ namespace UnityEngine.Networking
 			{
 				downloadHandler.m_data = response.m_data;
 			}
-			isDone = true;
 			m_operation.m_isDone = true;
 		}
 

@@ -11,14 +11,5 @@ namespace UnityEngine.Events
 		{
 			m_listeners.Add(call);
 		}
-
-		// Listeners added or removed while invoking take effect on the next Invoke, as in Unity.
-		public void Invoke()
-		{
-			foreach (UnityAction listener in m_listeners.ToArray())
-			{
-				listener();
-			}
-		}
 	}
 }

@@ -90,7 +90,7 @@ namespace LinkPix
         {
             Dictionary<string, object> dictionary = JsonWrapper.AsDictionary(data);
             m_links = dictionary.GetValue(k_keyLinks).AsListOfSerializables<PuzzleProgressLinkData>();
-            m_playTime = System.Convert.ToSingle(dictionary.GetValue(k_keyPlayTime), System.Globalization.CultureInfo.InvariantCulture);
+            m_playTime = dictionary.GetValue(k_keyPlayTime).AsFloat();
             m_complete = dictionary.GetValue(k_keyComplete).AsBool();
         }
     }

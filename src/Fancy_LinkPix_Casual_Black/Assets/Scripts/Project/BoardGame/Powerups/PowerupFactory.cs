@@ -7,7 +7,7 @@ namespace LinkPix
     {
         public PowerupController CreatePowerup(PowerupType type, PowerupView view)
         {
-            return new PowerupController((LocalDirector)m_ownerDirector, type, view);
+            return new PowerupController(m_ownerDirector, type, view);
         }
     }
 }
