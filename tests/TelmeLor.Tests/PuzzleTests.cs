@@ -106,11 +106,15 @@ namespace TelmeLor.Tests
 				Assert.Contains("m_creditsMenuView/m_creditsInfoText", run.Execute("show"));
 				Assert.True(run.Press("CreditsMenuView.OnExitTapped"));
 
-				run.Service("CoreFramework.BankService").Deposit("Hint", 2);
+				run.Service("CoreFramework.BankService").Deposit("credits", 15);
+				Assert.True(run.Press("HintsMenuView.OnHintTapped 0"));
+				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
+				Assert.Contains("m_hintText: 10", run.Execute("show"));
+				Assert.True(run.Press("HintsMenuView.OnExitTapped"));
 				Assert.True(run.Press("PuzzleView.OnHintTapped"));
 				Tap(run, "OnPointerDown", 2);
 				Assert.Equal("[[1,2,3]]", Links(folder));
-				Assert.Contains("m_hintText: 1", run.Execute("show"));
+				Assert.Contains("m_hintText: 9", run.Execute("show"));
 			}
 		}
 

@@ -130,6 +130,7 @@ namespace TelmeLor.Tests
 				Drag(run);
 				Assert.Empty(Regex.Matches(run.Execute("show"), "StickerSnapEffect"));
 				JsonNode saved = JsonNode.Parse(File.ReadAllText(StickerFile(folder)));
+				Assert.Equal("{\"x\":30,\"y\":-20}", (string)saved["Sticker_hall_1"]["Position"]);
 				Assert.Equal("0", (string)saved["Sticker_hall_1"]["Priority"]);
 				Assert.Equal("1", (string)saved["Sticker_hall_2"]["Priority"]);
 			}
@@ -169,6 +170,10 @@ namespace TelmeLor.Tests
 
 				Assert.True(run.Press("ThemeView.OnExitTapped"));
 				Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
+				Assert.True(run.Press("MainMenuView.OnExitOptionsPressed"));
+				Assert.True(run.Press("InputService.OnBackPressed"));
+				run.Wait(1.0f);
+				Assert.DoesNotContain("/m_rootOptionsMenu", run.Execute("show"));
 				run.SetStatic("TelmeLor.ThemeLocalDirector", "s_showRatingPrompt", true);
 				Enter(run, "hall");
 				run.Wait(1.0f);

@@ -400,6 +400,8 @@ namespace TelmeLor
 				if(dist < k_stickerDistanceThreshold)
 				{				
 					stickerController.m_stickerView.transform.localPosition = stickerData.m_position;
+					m_themeUserData.SetStickerPosition(stickerController.m_name, stickerData.m_position);
+					m_themeUserData.Save();
 				
 					GameObject go = ResourceUtils.LoadAndInstantiateGameObject(k_SnapEffectPrefab);
 					go.transform.SetParent(this.m_themeView.transform);

@@ -27,6 +27,11 @@ namespace CoreFramework
 			m_exitScene = sceneName;
 		}
 
+		public override void OnDispose()
+		{
+			UnregisterBackButton();
+		}
+
 		protected void RegisterBackButton()
 		{
 			m_inputService.AddBackButtonListener(OnBackButtonPressed);

@@ -413,6 +413,7 @@ namespace LinkPix
                         m_metricsService.LogSinkCreditsEvent(cost, MetricsIdentifiers.k_typePurchase, "Hints");
 
                         m_puzzleView.m_hintsMenuView.UpdateText();
+                        m_puzzleView.m_hintText.text = m_powerupHint.GetAmount().ToString();
                     },
                     callbackCancelled:
                     () => {
