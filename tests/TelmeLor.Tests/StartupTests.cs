@@ -1,6 +1,7 @@
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace TelmeLor.Tests
@@ -31,11 +32,16 @@ namespace TelmeLor.Tests
 		{
 			string folder = GameRun.NewDataFolder();
 			FirstStart(folder);
+			string notifications = File.ReadAllText(Path.Combine(folder, "persistent", "Save", "LocalNotificationService.json"));
 
 			using (GameRun run = new GameRun(folder))
 			{
 				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
 				Assert.Contains("Login result - ExistingAccount", run.Log);
+				MatchCollection firstStart = Regex.Matches(notifications, "\"ID\":(\\d+)");
+				Assert.Equal(3, firstStart.Count);
+				Assert.All(firstStart, id => Assert.Contains("Notification " + id.Groups[1].Value + " cancelled", run.Log));
+				Assert.Equal(3, ((ICollection)run.GetStatic("Assets.SimpleAndroidNotifications.NotificationManager", "Scheduled")).Count);
 			}
 		}
 

@@ -5,7 +5,7 @@ using CoreFramework.Json;
 namespace CoreFramework
 {
 	/// <summary>
-	/// Caches each ISavable in a file of the data folder named after its type
+	/// Caches each ISavable in a file of the data folder named after its type, read back when it registers
 	/// </summary>
 	public sealed class SaveService : Service
 	{
@@ -16,6 +16,7 @@ namespace CoreFramework
 		public void RegisterCaching(ISavable savable)
 		{
 			m_savables.AddUnique(savable);
+			Load(savable);
 		}
 
 		public void Save(ISavable savable)
@@ -30,11 +31,16 @@ namespace CoreFramework
 		{
 			foreach (ISavable savable in new List<ISavable>(m_savables))
 			{
-				string json = FileSystem.ReadTextFile(GetPath(savable), FileSystem.Location.Persistent);
-				if (json != null)
-				{
-					savable.Deserialize(JsonWrapper.Deserialize(json));
-				}
+				Load(savable);
+			}
+		}
+
+		private void Load(ISavable savable)
+		{
+			string json = FileSystem.ReadTextFile(GetPath(savable), FileSystem.Location.Persistent);
+			if (json != null)
+			{
+				savable.Deserialize(JsonWrapper.Deserialize(json));
 			}
 		}
 
