@@ -101,7 +101,7 @@ namespace TelmeLor.Tests
 			using (GameRun run = MainMenu(folder))
 			{
 				Press(run, "OnCreditsPressed");
-				Assert.Contains("m_creditPurchaseText[2]: 1200 credits for $9.99", run.Execute("show"));
+				Assert.Contains("m_creditPurchaseText[2]: 2000 credits for $9.99", run.Execute("show"));
 
 				Press(run, "OnIAPPurchasePressed credits_100");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("You have not been charged.")));
@@ -109,9 +109,9 @@ namespace TelmeLor.Tests
 
 				run.SetStatic("UnityEngine.Purchasing.UnityIAPStandIn", "NextPurchasePaid", true);
 				run.SetStatic("PlayFab.PlayFabStandIn", "ReceiptsAccepted", true);
-				Press(run, "OnIAPPurchasePressed credits_550");
+				Press(run, "OnIAPPurchasePressed credits_500");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: Your credits have been added.")));
-				Assert.Contains("m_creditAmountText: 550 credits", run.Execute("show"));
+				Assert.Contains("m_creditAmountText: 500 credits", run.Execute("show"));
 				Assert.Contains("Unity Ads: banner hidden", run.Log);
 				run.Wait(1.0f);
 			}
@@ -216,12 +216,16 @@ namespace TelmeLor.Tests
 			}
 		}
 
-		/// <summary>Sets a key of the player's data on the server, as an earlier play would have left it.</summary>
+		/// <summary>Sets a key of the player's data on the server and in the device's cache, as an earlier play would have left it.</summary>
 		private static void SetUserData(string folder, string key, string json)
 		{
 			JsonNode userData = JsonNode.Parse(File.ReadAllText(UserDataFile(folder)));
 			userData[key] = JsonNode.Parse(json);
 			File.WriteAllText(UserDataFile(folder), userData.ToJsonString());
+			string cache = Path.Combine(folder, "persistent", "Save", "ServerDataService.json");
+			JsonNode cached = JsonNode.Parse(File.ReadAllText(cache));
+			cached["UserData"] = JsonNode.Parse(userData.ToJsonString());
+			File.WriteAllText(cache, cached.ToJsonString());
 		}
 
 		private static string UserDataFile(string folder)

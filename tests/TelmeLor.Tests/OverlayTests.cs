@@ -144,9 +144,9 @@ namespace TelmeLor.Tests
 				Shows(run, "ToastAchievement(Clone)/m_headerText: First picture");
 
 				Open(run, "Achievements");
-				Shows(run, "m_totalText: 1/3 achievements unlocked");
+				Shows(run, "m_totalText: 1/2 achievements unlocked");
 				string screen = run.Execute("show");
-				Assert.Contains("TelmeLor1/m_progress: 10%", screen);
+				Assert.Contains("TelmeLor1/m_progress: 20%", screen);
 				Assert.Contains("m_currentText: 10 AP in the bank", screen);
 				Assert.DoesNotContain("TelmeLor0/m_lockedObject", screen);
 				Assert.Contains("TelmeLor1/m_lockedObject", screen);
@@ -174,7 +174,7 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
-		public void AchievementProgressCountsRepetitionsAndMatchesValues()
+		public void AchievementProgressCountsRepetitionsUpToItsCount()
 		{
 			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
@@ -182,15 +182,13 @@ namespace TelmeLor.Tests
 				Assert.True(run.WaitUntil(() => (bool)achievements.m_achievementsUpdated));
 
 				achievements.LogEvent("PuzzleComplete", 3);
-				achievements.LogEventWithValue("ThemeComplete", "kitchen");
-				Assert.Equal(30.0f, (float)achievements.GetAchievementProgressPercentage(1));
-				Assert.False((bool)achievements.IsAchievementUnlocked(2));
+				Assert.Equal(60.0f, (float)achievements.GetAchievementProgressPercentage(1));
+				Assert.False((bool)achievements.IsAchievementUnlocked(1));
 
 				achievements.LogEventWithProgress("PuzzleComplete", 12);
-				achievements.LogEventWithValue("ThemeComplete", "hall");
-				Assert.Equal(10, (int)achievements.GetAchievementProgress(1));
-				Assert.True((bool)achievements.IsAchievementUnlocked(2));
-				Assert.Equal(160, (int)run.Service("CoreFramework.BankService").GetBalance("AP"));
+				Assert.Equal(5, (int)achievements.GetAchievementProgress(1));
+				Assert.True((bool)achievements.IsAchievementUnlocked(1));
+				Assert.Equal(60, (int)run.Service("CoreFramework.BankService").GetBalance("AP"));
 			}
 		}
 

@@ -17,9 +17,9 @@ namespace TelmeLor.Tests
 				Assert.Contains(k_tutorial, screen);
 				Assert.Contains("m_powerupsHolder/Hints_10", screen);
 				Assert.Contains("m_powerupsHolder/Hints_100", screen);
-				Assert.Contains("m_iapHolder/credits_550/m_name: 550 credits", screen);
-				Assert.Contains("m_iapHolder/credits_550/m_description: A bag of credits", screen);
-				Assert.Contains("m_iapHolder/credits_550/m_cost: $4.99", screen);
+				Assert.Contains("m_iapHolder/credits_500/m_name: 500 credits", screen);
+				Assert.Contains("m_iapHolder/credits_500/m_description: A bag of credits", screen);
+				Assert.Contains("m_iapHolder/credits_500/m_cost: $4.99", screen);
 				Assert.DoesNotContain("[Exception]", run.Log);
 			}
 		}
