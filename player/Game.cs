@@ -1,7 +1,6 @@
 // The host's part of Unity's player for TelmeLor: the scenes of the build settings, the data folder, the frame loop,
 // and the touch and screen of the device as text commands (call, show, wait, quit).
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -17,11 +16,13 @@ namespace Player
 	{
 		public const string k_startupScene = "Startup";
 
+		private GameObject m_dragObject;
+
 		public Game(string dataFolder)
 		{
 			Host.DataPath = dataFolder;
 			Host.RegisterScene(k_startupScene, typeof(TelmeLor.GameStartupLocalDirector), typeof(AnimationAutoDestroy));
-			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_mainMenu, typeof(TelmeLor.MainMenuLocalDirector), typeof(FPSDisplay), typeof(FrameworkOverlay.DebugComponent), typeof(FrameworkOverlay.CrossPromoView));
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_mainMenu, typeof(TelmeLor.MainMenuLocalDirector), typeof(FPSDisplay), typeof(FrameworkOverlay.DebugComponent), typeof(FrameworkOverlay.CrossPromoView), typeof(ShopButton));
 			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_theme, typeof(TelmeLor.ThemeLocalDirector));
 			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_linkPix, typeof(LinkPix.PuzzleLocalDirector));
 			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_shop, typeof(TelmeLor.ShopLocalDirector));
@@ -102,19 +103,23 @@ namespace Player
 				componentName = componentName.Substring(0, at);
 			}
 
-			// A scene's component, else a global service (the device's back key is InputService.OnBackPressed)
+			// A scene's component (a drag's events go to the object where it began), else the device's back key
+			bool dragging = methodName == "OnDrag" || methodName == "OnEndDrag";
 			object component = Host.Objects
-				.Where(o => o.activeInHierarchy && (objectName == null || o.name == objectName))
+				.Where(o => o.activeInHierarchy && (objectName == null || o.name == objectName) && (!dragging || o == m_dragObject))
 				.SelectMany(o => Host.ComponentsOf(o))
 				.LastOrDefault(c => IsNamed(c.GetType(), componentName));
-			if (component == null && objectName == null)
+			if (component == null && target == "InputService.OnBackPressed")
 			{
-				var services = (IEnumerable<CoreFramework.Service>)typeof(CoreFramework.GlobalDirector).GetField("s_services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-				component = services.FirstOrDefault(s => IsNamed(s.GetType(), componentName));
+				component = CoreFramework.GlobalDirector.Service<CoreFramework.InputService>();
 			}
 			if (component == null)
 			{
 				return "no active " + componentName + (objectName == null ? string.Empty : "@" + objectName);
+			}
+			if (methodName == "OnBeginDrag")
+			{
+				m_dragObject = ((Component)component).gameObject;
 			}
 
 			foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == methodName))

@@ -1,7 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 
 using CoreFramework;
 using UnityEngine;
@@ -111,14 +108,11 @@ namespace TelmeLor.Tests
 		{
 			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
 			{
-				// Held by a main menu object, its scene set to the shop as the scene file would
-				dynamic menu = ((IEnumerable<object>)run.GetStatic("UnityEngine.Host", "Objects")).Cast<dynamic>().First(o => o.name == "m_mainMenuView");
-				Type type = run.Type("TelmeLor.SceneChangeButton");
-				FieldInfo scene = type.GetField("m_sceneEnum", BindingFlags.NonPublic | BindingFlags.Instance);
-				scene.SetValue(menu.AddComponent(type), Enum.Parse(scene.FieldType, "Shop"));
-
 				Assert.True(run.Press("SceneChangeButton.OnSceneChangeTapped"));
 				Assert.True(run.WaitUntil(() => run.ActiveScene == "Shop"));
+				Assert.True(run.Press("PopupView.OnConfirmPressed"));
+				Assert.True(run.Press("InputService.OnBackPressed"));
+				Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
 			}
 		}
 

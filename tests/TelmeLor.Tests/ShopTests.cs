@@ -78,6 +78,7 @@ namespace TelmeLor.Tests
 		{
 			using (GameRun run = Shop(GameRun.NewDataFolder(), true))
 			{
+				Assert.Equal("no active BankService", run.Execute("call BankService.Deposit credits 15"));
 				Assert.True(run.Press("PurchasableView@Hints_10.OnTapped"));
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: You need 15 credits for this.")));
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
@@ -116,7 +117,7 @@ namespace TelmeLor.Tests
 			}
 		}
 
-		/// <summary>A started game switched to the Shop scene as a SceneChangeButton would switch it.</summary>
+		/// <summary>A started game switched to the Shop scene by the main menu's SceneChangeButton.</summary>
 		private static GameRun Shop(string folder, bool skipTutorial = false, bool firstStart = true, bool snapToPowerups = false)
 		{
 			GameRun run = MainMenuTests.MainMenu(folder, firstStart);
@@ -125,7 +126,7 @@ namespace TelmeLor.Tests
 			{
 				run.SetStatic("TelmeLor.ShopLocalDirector", "s_exitSceneID", "Theme");
 			}
-			run.Service("CoreFramework.SceneService").SwitchToScene("Shop");
+			Assert.True(run.Press("SceneChangeButton.OnSceneChangeTapped"));
 			Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_iapHolder/credits_100")));
 			if (skipTutorial)
 			{

@@ -112,6 +112,11 @@ namespace TelmeLor.Tests
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("LinkPix_hall_1/m_stickerHolderTransform/Sticker(Clone)")));
 				Assert.DoesNotContain("Sticker_hall_1", File.ReadAllText(StickerFile(folder)));
+
+				Complete(run, "hall", 1);
+				Enter(run, "hall");
+				Drag(run);
+				Assert.Contains("Sticker_hall_2", File.ReadAllText(StickerFile(folder)));
 			}
 		}
 
