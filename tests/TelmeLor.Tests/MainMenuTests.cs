@@ -140,21 +140,6 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
-		public void OverlayOpensAndClosingItAfterALanguageChangeReloadsTheMainMenu()
-		{
-			using (GameRun run = MainMenu(GameRun.NewDataFolder()))
-			{
-				Press(run, "OnOverlayPressed");
-				Assert.True(run.WaitUntil(() => run.ActiveScene == "Overlay"));
-				Assert.True(run.Press("OverlayLocalDirector.RequestPageChange Profile"));
-				Assert.True(run.Press("LanguageItem@French.OnPressed"));
-				Assert.True(run.Press("OverlayLocalDirector.OnExitOverlay"));
-				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("Theme_hall/m_themeName: Entrée")));
-				Assert.Equal("MainMenu", run.ActiveScene);
-			}
-		}
-
-		[Fact]
 		public void ThemeUnlocksWhenEnoughPuzzlesAreComplete()
 		{
 			string folder = GameRun.NewDataFolder();

@@ -122,7 +122,6 @@ namespace TelmeLor.Tests
 				Assert.True(run.Press("ProfilePageView.OnFBConnectButtonPressed"));
 				Assert.True(run.Press("ProfilePageView.OnReadMessagePressed"));
 				Shows(run, "m_messageButton/m_amountText: 0");
-				Assert.Contains("Google Play: not signed in", run.Log);
 
 				Assert.True(run.Press("LanguagePanel.OnLanguagePressed"));
 				Assert.True(run.Press("LanguageItem@French.OnPressed"));

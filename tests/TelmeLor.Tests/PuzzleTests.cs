@@ -126,10 +126,13 @@ namespace TelmeLor.Tests
 					Assert.True(run.Press("PuzzleView.OnNextTutorialTapped"));
 					run.Wait(0.5f);
 				}
+				// The timer stood still through the tutorial and runs from its end, half a second ago
 				string screen = run.Execute("show");
-				run.Wait(2.0f);
 				Assert.DoesNotContain("m_tutorialHolder", screen);
-				Assert.NotEqual(screen, run.Execute("show"));
+				Assert.Contains("m_timeText: 00:00", screen);
+				Assert.True(run.Service("FrameworkOverlay.PlayerProgressionService").TutorialDone);
+				run.Wait(2.0f);
+				Assert.Contains("m_timeText: 00:02", run.Execute("show"));
 			}
 			using (GameRun run = OpenPuzzle(folder, firstStart: false, tutorial: false))
 			{

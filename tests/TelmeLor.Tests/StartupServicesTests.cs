@@ -79,7 +79,9 @@ namespace TelmeLor.Tests
 			PuzzleData puzzle = hall[1];
 			puzzle.Load();
 			Assert.Equal(puzzle.m_width * puzzle.m_height, puzzle.m_puzzleCellData.m_cellData.Count);
-			Assert.All(puzzle.m_puzzleCellData.m_cellData, cell => Assert.Equal(puzzle.m_puzzleCellData.m_palette[cell.m_paletteIndex], cell.m_colour));
+			// hall_2's metadata gives the palette white, grey and yellow
+			string[] palette = { "FFFFFFFF", "404040FF", "FFE066FF" };
+			Assert.All(puzzle.m_puzzleCellData.m_cellData, cell => Assert.Equal(palette[cell.m_paletteIndex], ColorUtility.ToHtmlStringRGBA(cell.m_colour)));
 		}
 	}
 }

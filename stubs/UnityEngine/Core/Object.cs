@@ -49,11 +49,6 @@ namespace UnityEngine
 			return !(x == y);
 		}
 
-		public static implicit operator bool(Object exists)
-		{
-			return IsAlive(exists);
-		}
-
 		public override bool Equals(object other)
 		{
 			return ReferenceEquals(this, other);

@@ -1,4 +1,4 @@
-// Part of the stand-in for Unity's image conversion (engine not available here): a PNG reader and writer.
+// Part of the stand-in for Unity's image conversion (engine not available here): a PNG writer, and a reader of what it writes.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -9,9 +9,6 @@ namespace UnityEngine
 	internal static class PngCodec
 	{
 		private static readonly byte[] k_signature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
-
-		// Adam7 passes: start x, start y, step x, step y.
-		private static readonly int[,] k_adam7 = { { 0, 0, 8, 8 }, { 4, 0, 8, 8 }, { 0, 4, 4, 8 }, { 2, 0, 4, 4 }, { 0, 2, 2, 4 }, { 1, 0, 2, 2 }, { 0, 1, 1, 2 } };
 
 		private static uint[] s_crcTable;
 
@@ -58,6 +55,7 @@ namespace UnityEngine
 			return png.ToArray();
 		}
 
+		// Reads what Encode writes: 8-bit RGB or RGBA, not interlaced, unfiltered rows; false for any other PNG or data.
 		public static bool TryDecode(byte[] data, out int width, out int height, out Color[] pixels)
 		{
 			width = 0;
@@ -68,14 +66,9 @@ namespace UnityEngine
 				return false;
 			}
 
-			int bitDepth = 0;
-			int colourType = 0;
-			int interlace = 0;
-			byte[] palette = null;
-			byte[] transparency = null;
+			int channels = 0;
 			MemoryStream idat = new MemoryStream();
-			int offset = k_signature.Length;
-			while (offset + 12 <= data.Length)
+			for (int offset = k_signature.Length; offset + 12 <= data.Length; )
 			{
 				int length = (int)ReadUInt32(data, offset);
 				string type = Encoding.ASCII.GetString(data, offset + 4, 4);
@@ -84,196 +77,60 @@ namespace UnityEngine
 				{
 					return false;
 				}
-				switch (type)
+				if (type == "IHDR" && length == 13 && data[start + 8] == 8 && data[start + 12] == 0)
 				{
-					case "IHDR":
-						width = (int)ReadUInt32(data, start);
-						height = (int)ReadUInt32(data, start + 4);
-						bitDepth = data[start + 8];
-						colourType = data[start + 9];
-						interlace = data[start + 12];
-						break;
-					case "PLTE":
-						palette = data.AsSpan(start, length).ToArray();
-						break;
-					case "tRNS":
-						transparency = data.AsSpan(start, length).ToArray();
-						break;
-					case "IDAT":
-						idat.Write(data, start, length);
-						break;
+					width = (int)ReadUInt32(data, start);
+					height = (int)ReadUInt32(data, start + 4);
+					channels = data[start + 9] switch { 2 => 3, 6 => 4, _ => 0 };
+				}
+				else if (type == "IDAT")
+				{
+					idat.Write(data, start, length);
 				}
 				offset = start + length + 4;
-				if (type == "IEND")
-				{
-					break;
-				}
 			}
-
-			int channels = colourType switch { 0 => 1, 2 => 3, 3 => 1, 4 => 2, 6 => 4, _ => 0 };
-			if (width <= 0 || height <= 0 || channels == 0 || (colourType == 3 && palette == null))
+			if (width <= 0 || height <= 0 || channels == 0)
 			{
 				return false;
 			}
 
-			byte[] raw;
+			MemoryStream raw = new MemoryStream();
 			try
 			{
 				idat.Position = 0;
-				MemoryStream inflated = new MemoryStream();
 				using (ZLibStream zlib = new ZLibStream(idat, CompressionMode.Decompress))
 				{
-					zlib.CopyTo(inflated);
+					zlib.CopyTo(raw);
 				}
-				raw = inflated.ToArray();
 			}
 			catch (InvalidDataException)
 			{
 				return false;
 			}
 
-			Color[] result = new Color[width * height];
-			int rawOffset = 0;
-			int passes = interlace == 1 ? 7 : 1;
-			for (int pass = 0; pass < passes; pass++)
+			byte[] bytes = raw.ToArray();
+			int stride = 1 + width * channels;
+			if (bytes.Length != height * stride)
 			{
-				int startX = interlace == 1 ? k_adam7[pass, 0] : 0;
-				int startY = interlace == 1 ? k_adam7[pass, 1] : 0;
-				int stepX = interlace == 1 ? k_adam7[pass, 2] : 1;
-				int stepY = interlace == 1 ? k_adam7[pass, 3] : 1;
-				int passWidth = (width - startX + stepX - 1) / stepX;
-				int passHeight = (height - startY + stepY - 1) / stepY;
-				if (passWidth <= 0 || passHeight <= 0)
+				return false;
+			}
+			Color[] result = new Color[width * height];
+			for (int row = 0; row < height; row++)
+			{
+				if (bytes[row * stride] != 0)
 				{
-					continue;
+					return false;
 				}
-
-				int bitsPerPixel = channels * bitDepth;
-				int stride = (passWidth * bitsPerPixel + 7) / 8;
-				int bytesPerPixel = Math.Max(1, bitsPerPixel / 8);
-				byte[] previous = new byte[stride];
-				byte[] current = new byte[stride];
-				for (int row = 0; row < passHeight; row++)
+				int y = height - 1 - row;
+				for (int x = 0; x < width; x++)
 				{
-					if (rawOffset + 1 + stride > raw.Length)
-					{
-						return false;
-					}
-					int filter = raw[rawOffset];
-					Array.Copy(raw, rawOffset + 1, current, 0, stride);
-					rawOffset += 1 + stride;
-					if (!Unfilter(filter, current, previous, bytesPerPixel))
-					{
-						return false;
-					}
-
-					int y = height - 1 - (startY + row * stepY);
-					for (int column = 0; column < passWidth; column++)
-					{
-						int x = startX + column * stepX;
-						result[y * width + x] = ReadPixel(current, column, bitDepth, colourType, channels, palette, transparency);
-					}
-
-					byte[] swap = previous;
-					previous = current;
-					current = swap;
+					int i = row * stride + 1 + x * channels;
+					result[y * width + x] = new Color(bytes[i] / 255f, bytes[i + 1] / 255f, bytes[i + 2] / 255f, channels == 4 ? bytes[i + 3] / 255f : 1f);
 				}
 			}
 
 			pixels = result;
 			return true;
-		}
-
-		private static bool Unfilter(int filter, byte[] current, byte[] previous, int bytesPerPixel)
-		{
-			for (int i = 0; i < current.Length; i++)
-			{
-				int left = i >= bytesPerPixel ? current[i - bytesPerPixel] : 0;
-				int up = previous[i];
-				int upLeft = i >= bytesPerPixel ? previous[i - bytesPerPixel] : 0;
-				int predictor;
-				switch (filter)
-				{
-					case 0: predictor = 0; break;
-					case 1: predictor = left; break;
-					case 2: predictor = up; break;
-					case 3: predictor = (left + up) / 2; break;
-					case 4: predictor = Paeth(left, up, upLeft); break;
-					default: return false;
-				}
-				current[i] = (byte)(current[i] + predictor);
-			}
-			return true;
-		}
-
-		private static int Paeth(int a, int b, int c)
-		{
-			int p = a + b - c;
-			int pa = Math.Abs(p - a);
-			int pb = Math.Abs(p - b);
-			int pc = Math.Abs(p - c);
-			if (pa <= pb && pa <= pc)
-			{
-				return a;
-			}
-			return pb <= pc ? b : c;
-		}
-
-		private static Color ReadPixel(byte[] row, int column, int bitDepth, int colourType, int channels, byte[] palette, byte[] transparency)
-		{
-			int[] samples = new int[channels];
-			for (int channel = 0; channel < channels; channel++)
-			{
-				samples[channel] = ReadSample(row, column * channels + channel, bitDepth);
-			}
-
-			if (colourType == 3)
-			{
-				int index = samples[0];
-				if (index * 3 + 2 >= palette.Length)
-				{
-					return new Color(0f, 0f, 0f, 1f);
-				}
-				float paletteAlpha = transparency != null && index < transparency.Length ? transparency[index] / 255f : 1f;
-				return new Color(palette[index * 3] / 255f, palette[index * 3 + 1] / 255f, palette[index * 3 + 2] / 255f, paletteAlpha);
-			}
-
-			float max = (1 << bitDepth) - 1;
-			switch (colourType)
-			{
-				case 0:
-				{
-					bool keyed = transparency != null && transparency.Length >= 2 && ReadSample(transparency, 0, 16) == samples[0];
-					float grey = samples[0] / max;
-					return new Color(grey, grey, grey, keyed ? 0f : 1f);
-				}
-				case 2:
-				{
-					bool keyed = transparency != null && transparency.Length >= 6 && ReadSample(transparency, 0, 16) == samples[0]
-						&& ReadSample(transparency, 1, 16) == samples[1] && ReadSample(transparency, 2, 16) == samples[2];
-					return new Color(samples[0] / max, samples[1] / max, samples[2] / max, keyed ? 0f : 1f);
-				}
-				case 4:
-					return new Color(samples[0] / max, samples[0] / max, samples[0] / max, samples[1] / max);
-				default:
-					return new Color(samples[0] / max, samples[1] / max, samples[2] / max, samples[3] / max);
-			}
-		}
-
-		// The index-th sample of bitDepth bits (1, 2, 4, 8 or 16, big-endian, most significant bits first).
-		private static int ReadSample(byte[] bytes, int index, int bitDepth)
-		{
-			if (bitDepth == 16)
-			{
-				return (bytes[index * 2] << 8) | bytes[index * 2 + 1];
-			}
-			if (bitDepth == 8)
-			{
-				return bytes[index];
-			}
-			int bit = index * bitDepth;
-			int shift = 8 - bitDepth - bit % 8;
-			return (bytes[bit / 8] >> shift) & ((1 << bitDepth) - 1);
 		}
 
 		private static byte ToByte(float component)

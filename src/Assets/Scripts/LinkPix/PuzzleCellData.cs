@@ -12,25 +12,24 @@ namespace LinkPix
 		private const string k_keyCells = "cells";
 
 		public List<CellData> m_cellData { get; private set; }
-		public List<Color> m_palette { get; private set; }
 
 		public PuzzleCellData(string puzzleID)
 		{
 			TextAsset puzzleFile = Resources.Load<TextAsset>(string.Format(k_puzzlePathFormat, puzzleID));
 			Dictionary<string, object> puzzle = JsonWrapper.ParseJsonFromTextAsset(puzzleFile).AsDictionary();
 
-			m_palette = new List<Color>();
+			List<Color> palette = new List<Color>();
 			foreach (object colourHex in puzzle.GetValue(k_keyPalette).AsList<object>())
 			{
 				Color colour;
 				ColorUtility.TryParseHtmlString(colourHex.AsString(), out colour);
-				m_palette.Add(colour);
+				palette.Add(colour);
 			}
 
 			m_cellData = puzzle.GetValue(k_keyCells).AsListOfSerializables<CellData>();
 			foreach (CellData cell in m_cellData)
 			{
-				cell.SetColour(m_palette[cell.m_paletteIndex]);
+				cell.SetColour(palette[cell.m_paletteIndex]);
 			}
 		}
 	}
