@@ -55,18 +55,24 @@ namespace TelmeLor.Tests
 				Press(run, "OnExitOptionsPressed");
 				Assert.DoesNotContain("/m_settingsMenu", run.Execute("show"));
 
+				Assert.Contains("AudioSource: plays MusicMainMenu, looping", run.Log);
+				Assert.Contains("AudioSource: plays EnterMenu", run.Log);
 				Press(run, "OnAudioChangePressed");
+				Assert.Contains("AudioSource: stops MusicMainMenu", run.Log);
+				int muted = run.Log.Length;
 				Assert.DoesNotContain("/m_audioOnText", run.Execute("show"));
 				Press(run, "OnSupportPressed");
 				Assert.Contains("mailto:gamesupport@publisher.example?subject=TelmeLor%20Support%20-%20Version%3A%201.0.0%20-%20UserID%3A", run.Log);
 				Press(run, "OnLegalPressed");
 				Assert.Contains("OpenURL: https://www.publisher.example/gamespublishingEULA", run.Log);
+				Assert.DoesNotContain("AudioSource", run.Log.Substring(muted));
 			}
 			using (GameRun run = MainMenu(folder, firstStart: false))
 			{
 				string screen = run.Execute("show");
 				Assert.Contains("/m_audioOffText", screen);
 				Assert.DoesNotContain("/m_audioOnText", screen);
+				Assert.DoesNotContain("AudioSource", run.Log);
 			}
 		}
 

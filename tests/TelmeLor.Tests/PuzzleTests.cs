@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -17,7 +18,13 @@ namespace TelmeLor.Tests
 			string folder = GameRun.NewDataFolder();
 			using (GameRun run = OpenPuzzle(folder))
 			{
+				// The scene's grid size (not written here) would space the cells: cell 5 goes below cell 0, and their link images turn
+				dynamic below = Cell(run, 5).transform.localPosition;
+				below.y = -1.0f;
+				Cell(run, 5).transform.localPosition = below;
 				Link(run, 0, 5);
+				Assert.Equal(270.0f, Cell(run, 0).transform.Find("m_selectedImage").localEulerAngles.z);
+				Assert.Equal(90.0f, Cell(run, 5).transform.Find("m_selectedHighlightImage").localEulerAngles.z);
 				Link(run, 1, 3);
 				Link(run, 13);
 				Assert.Equal("[[0,5],[1,2,3],[13]]", Links(folder));
@@ -247,6 +254,11 @@ namespace TelmeLor.Tests
 		{
 			Assert.Equal(string.Empty, run.Execute("call CellView@m_cellPrefab_" + cell + "." + handler));
 			run.Wait(0.1f);
+		}
+
+		private static dynamic Cell(GameRun run, int cell)
+		{
+			return ((IEnumerable<object>)run.GetStatic("UnityEngine.Host", "Objects")).Cast<dynamic>().First(o => o.name == "m_cellPrefab_" + cell);
 		}
 
 		private static string ProgressFile(string folder)

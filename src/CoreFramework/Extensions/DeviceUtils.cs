@@ -1,3 +1,6 @@
+using System;
+using UnityEngine;
+
 namespace CoreFramework
 {
 	/// <summary>
@@ -8,9 +11,11 @@ namespace CoreFramework
 		public const string k_keyStoreAmazon = "Amazon";
 		public const string k_keyStoreGoogle = "Google";
 
+		private const string k_kindleModelPrefix = "Amazon";
+
 		public static bool IsKindle()
 		{
-			return false;
+			return SystemInfo.deviceModel.StartsWith(k_kindleModelPrefix, StringComparison.Ordinal);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Resources (engine not available here): files under Host.ResourcesPath; placeholder prefabs, blank images.
+// Stand-in for Unity's UnityEngine.Resources (engine not available here): files under Host.ResourcesPath; placeholder prefabs, blank images and sounds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,6 +73,10 @@ namespace UnityEngine
 					s_textures[path] = texture;
 				}
 				return (T)(Object)texture;
+			}
+			if (type == typeof(AudioClip))
+			{
+				return (T)(Object)new AudioClip { m_name = LastSegment(path) };
 			}
 			if (type == typeof(TextAsset))
 			{

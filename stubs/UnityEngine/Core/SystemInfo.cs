@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.SystemInfo (engine not available here): the device ID is made once and kept in the data folder.
+// Stand-in for Unity's UnityEngine.SystemInfo (engine not available here): the device ID is made once and kept in the data folder;
+// the device model is this machine's (its product name, or its name when it has none).
 using System;
 using System.IO;
 
@@ -7,11 +8,17 @@ namespace UnityEngine
 	public sealed class SystemInfo
 	{
 		private const string k_file = "DeviceIdentifier.txt";
+		private const string k_modelFile = "/sys/devices/virtual/dmi/id/product_name";
 		private static string s_identifier;
 		private static string s_identifierFile;
 
 		private SystemInfo()
 		{
+		}
+
+		public static string deviceModel
+		{
+			get { return File.Exists(k_modelFile) ? File.ReadAllText(k_modelFile).Trim() : Environment.MachineName; }
 		}
 
 		public static string deviceUniqueIdentifier

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Transform (engine not available here): the hierarchy, positions and scales (rotation is not kept).
+// Stand-in for Unity's UnityEngine.Transform (engine not available here): the hierarchy, positions, rotations (as Euler angles) and scales.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +9,7 @@ namespace UnityEngine
 		internal readonly List<Transform> m_children = new List<Transform>();
 		internal Vector3 m_localPosition;
 		internal Vector3 m_localScale = new Vector3(1f, 1f, 1f);
+		internal Vector3 m_localEulerAngles;
 
 		internal Transform()
 		{
@@ -24,6 +25,12 @@ namespace UnityEngine
 		{
 			get { return m_localScale; }
 			set { m_localScale = value; }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return m_localEulerAngles; }
+			set { m_localEulerAngles = value; }
 		}
 
 		public Vector3 position

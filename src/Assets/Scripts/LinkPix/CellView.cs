@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace LinkPix
 {
-	public class CellView : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+	public class CellView : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler
 	{
 		private const float k_enterDuration = 0.25f;
 		private const float k_exitDuration = 0.2f;
@@ -104,13 +104,13 @@ namespace LinkPix
 
 		public void SetSelectedImage(int state, float rotation)
 		{
-			SetLinkImage(m_selectedImage, state);
+			SetLinkImage(m_selectedImage, state, rotation);
 		}
 
 		public void SetSelectedHighlightImage(int state, float rotation)
 		{
 			m_selectedHighlightImage.gameObject.SetActive(true);
-			SetLinkImage(m_selectedHighlightImage, state);
+			SetLinkImage(m_selectedHighlightImage, state, rotation);
 		}
 
 		public void SetDeselected()
@@ -224,9 +224,10 @@ namespace LinkPix
 			OnCellTouchEnter.SafeInvoke(this);
 		}
 
-		private void SetLinkImage(Image image, int state)
+		private void SetLinkImage(Image image, int state, float rotation)
 		{
 			image.sprite = GetLinkSprite((CellController.SelectedTileState)state);
+			image.transform.localEulerAngles = new Vector3(0.0f, 0.0f, rotation);
 		}
 
 		private Sprite GetLinkSprite(CellController.SelectedTileState state)
