@@ -24,7 +24,7 @@ namespace Player
 			Host.RegisterScene(k_startupScene, typeof(TelmeLor.GameStartupLocalDirector), typeof(AnimationAutoDestroy));
 			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_mainMenu, typeof(TelmeLor.MainMenuLocalDirector), typeof(FPSDisplay), typeof(FrameworkOverlay.DebugComponent), typeof(FrameworkOverlay.CrossPromoView), typeof(ShopButton));
 			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_theme, typeof(TelmeLor.ThemeLocalDirector));
-			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_linkPix, typeof(LinkPix.PuzzleLocalDirector));
+			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_linkPix, typeof(LinkPix.PuzzleLocalDirector), typeof(BoardLayout));
 			Host.RegisterScene(TelmeLor.SceneIdentifiers.k_shop, typeof(TelmeLor.ShopLocalDirector));
 			Host.RegisterScene(FrameworkOverlay.OverlayLocalDirector.k_overlayScene, typeof(FrameworkOverlay.OverlayLocalDirector));
 		}

@@ -57,6 +57,7 @@ namespace TelmeLor.Tests
 
 				Assert.Contains("AudioSource: plays MusicMainMenu, looping", run.Log);
 				Assert.Contains("AudioSource: plays EnterMenu", run.Log);
+				Assert.DoesNotContain("/m_audioOffText", run.Execute("show"));
 				Press(run, "OnAudioChangePressed");
 				Assert.Contains("AudioSource: stops MusicMainMenu", run.Log);
 				int muted = run.Log.Length;

@@ -1,5 +1,8 @@
+using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text.Json;
 using Xunit;
@@ -18,16 +21,22 @@ namespace TelmeLor.Tests
 			string folder = GameRun.NewDataFolder();
 			using (GameRun run = OpenPuzzle(folder))
 			{
-				// The scene's grid size (not written here) would space the cells: cell 5 goes below cell 0, and their link images turn
-				dynamic below = Cell(run, 5).transform.localPosition;
-				below.y = -1.0f;
-				Cell(run, 5).transform.localPosition = below;
+				// The board places cell 5 below cell 0, and their link images turn
 				Link(run, 0, 5);
 				Assert.Equal(270.0f, Cell(run, 0).transform.Find("m_selectedImage").localEulerAngles.z);
 				Assert.Equal(90.0f, Cell(run, 5).transform.Find("m_selectedHighlightImage").localEulerAngles.z);
+				run.Wait(0.3f);
+				Assert.Equal(204.8 / 12.0, (double)Cell(run, 5).transform.localScale.x, 4);
 				Link(run, 1, 3);
 				Link(run, 13);
 				Assert.Equal("[[0,5],[1,2,3],[13]]", Links(folder));
+				// The board's picture, 5 by 5 cells of 12 pixels, has cell 2 (top row, from its top left) in the colour of link 1-2-3
+				byte[] png = File.ReadAllBytes(Path.Combine(folder, "persistent", "TelmeLorPuzzleProgress.png"));
+				Assert.Equal(60, BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16)));
+				Assert.Equal(60, BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20)));
+				byte[] rows = new byte[60 * (1 + 60 * 4)];
+				new ZLibStream(new MemoryStream(png, 41, BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(33))), CompressionMode.Decompress).ReadExactly(rows);
+				Assert.Equal("8B4513FF", Convert.ToHexString(rows, 6 * (1 + 60 * 4) + 1 + 30 * 4, 4));
 
 				Tap(run, "OnPointerDown", 6);
 				Tap(run, "OnPointerEnter", 7);
@@ -162,6 +171,9 @@ namespace TelmeLor.Tests
 					Link(run, path);
 				}
 				Assert.True(run.Press("PuzzleView.OnZoomSliderChanged 0.5"));
+				// 5 cells across the 1024 board: 204.8 each
+				dynamic board = Objects(run).First(o => o.name == "m_Content" && o.transform.parent.gameObject.name == "m_puzzleScrollRect");
+				Assert.Equal(1.0 + 0.5 * 150.0 / 204.8, (double)board.transform.localScale.x, 4);
 				Assert.True(run.Press("PuzzleView.OnGridScrolled"));
 				Assert.DoesNotContain("m_cellPrefab_23/m_highlightImage", run.Execute("show"));
 				Assert.True(run.Press("PuzzleView.OnZoomSliderChanged 0"));
@@ -265,7 +277,12 @@ namespace TelmeLor.Tests
 
 		private static dynamic Cell(GameRun run, int cell)
 		{
-			return ((IEnumerable<object>)run.GetStatic("UnityEngine.Host", "Objects")).Cast<dynamic>().First(o => o.name == "m_cellPrefab_" + cell);
+			return Objects(run).First(o => o.name == "m_cellPrefab_" + cell);
+		}
+
+		private static IEnumerable<dynamic> Objects(GameRun run)
+		{
+			return ((IEnumerable<object>)run.GetStatic("UnityEngine.Host", "Objects")).Cast<dynamic>();
 		}
 
 		private static string ProgressFile(string folder)

@@ -150,6 +150,7 @@ namespace LinkPix
 
 		public void SaveImage()
 		{
+			FileSystem.WriteBinaryFileAsync(m_gridTexture.EncodeToPNG(), k_screenshotFilePath, FileSystem.Location.Persistent, null);
 		}
     }
 }

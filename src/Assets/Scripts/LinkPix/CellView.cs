@@ -65,6 +65,8 @@ namespace LinkPix
 		// Set by the grid: the board's transform and half its size, to tell whether the cell is on the visible board
 		public Transform m_parentTransform { get; set; }
 		public Vector2 m_visibleBoardSize { get; set; }
+		// Set by the grid: the scale that makes the cell one cell of the board, which the animations return to
+		public Vector3 m_cellScale { get; set; }
 
 		private CellData m_cellData;
 		private Tween m_tween;
@@ -129,12 +131,12 @@ namespace LinkPix
 
 			if (animate)
 			{
-				ScaleTo(Vector3.one * k_completeStartScale, Vector3.one, k_completeDuration, onComplete);
+				ScaleTo(m_cellScale * k_completeStartScale, m_cellScale, k_completeDuration, onComplete);
 			}
 			else
 			{
 				StopTween();
-				transform.localScale = Vector3.one;
+				transform.localScale = m_cellScale;
 				onComplete.SafeInvoke();
 			}
 		}
@@ -148,7 +150,7 @@ namespace LinkPix
 
 		public void BeginEnterAnimation()
 		{
-			ScaleTo(Vector3.zero, Vector3.one, k_enterDuration);
+			ScaleTo(Vector3.zero, m_cellScale, k_enterDuration);
 		}
 
 		public void BeginExitAnimation()
@@ -193,7 +195,7 @@ namespace LinkPix
 			m_backgroundImage.color = m_cellData.m_colour;
 			SetVisible();
 
-			ScaleTo(Vector3.one * k_ceremonyScale, Vector3.one, k_ceremonyDuration);
+			ScaleTo(m_cellScale * k_ceremonyScale, m_cellScale, k_ceremonyDuration);
 		}
 
 		public void HighlightCell(bool enable)

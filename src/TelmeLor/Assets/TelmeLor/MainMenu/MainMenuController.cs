@@ -125,6 +125,7 @@ namespace TelmeLor
             m_metricsService = GlobalDirector.Service<MetricsService>();
             m_localisationService.OnLanguageChanged += SetOnLanuageChange;
 
+            m_mainMenuView.Initialise();
             m_mainMenuView.SetSaleObjectsVisible(false);
             var ps = GlobalDirector.Service<FrameworkOverlay.PlayerProgressionService>();
             if (ps != null && ps.PurchaseMade)

@@ -64,6 +64,7 @@ namespace LinkPix {
                     var cell = cellControllers[index++];
                     cell.m_cellView.transform.SetParent(m_cellHolder, false);
                     cell.m_cellView.transform.localScale = new Vector3(cellSize.x/k_cellSize, cellSize.x/k_cellSize);
+                    cell.m_cellView.m_cellScale = cell.m_cellView.transform.localScale;
                     cell.m_cellView.transform.localPosition = pos;
                     cell.m_cellView.m_parentTransform = transform;
                     cell.m_cellView.m_visibleBoardSize = halfCell;
