@@ -67,7 +67,7 @@ namespace Player
 			foreach (GameObject gameObject in Host.Objects.Where(o => o.activeInHierarchy))
 			{
 				builder.Append(PathOf(gameObject.transform));
-				string text = Host.ComponentsOf(gameObject).Select(c => (c as TMP_Text)?.text ?? (c as TMP_InputField)?.text).FirstOrDefault(t => t != null);
+				string text = Host.ComponentsOf(gameObject).Where(c => (c as Behaviour)?.enabled != false).Select(c => (c as TMP_Text)?.text ?? (c as TMP_InputField)?.text).FirstOrDefault(t => t != null);
 				if (!string.IsNullOrEmpty(text))
 				{
 					builder.Append(": ").Append(text);

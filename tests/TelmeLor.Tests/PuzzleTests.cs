@@ -172,11 +172,17 @@ namespace TelmeLor.Tests
 				}
 				Assert.True(run.Press("PuzzleView.OnZoomSliderChanged 0.5"));
 				// 5 cells across the 1024 board: 204.8 each
-				dynamic board = Objects(run).First(o => o.name == "m_Content" && o.transform.parent.gameObject.name == "m_puzzleScrollRect");
+				dynamic board = Objects(run).First(o => o.name == "m_gridView");
 				Assert.Equal(1.0 + 0.5 * 150.0 / 204.8, (double)board.transform.localScale.x, 4);
+				// The first and last columns leave the screen; a pan keeps the board where it is
+				Assert.DoesNotContain("m_cellPrefab_0/m_numberText: 2", run.Execute("show"));
 				Assert.True(run.Press("PuzzleView.OnGridScrolled"));
-				Assert.DoesNotContain("m_cellPrefab_23/m_highlightImage", run.Execute("show"));
+				string shown = run.Execute("show");
+				Assert.DoesNotContain("m_cellPrefab_0/m_numberText: 2", shown);
+				Assert.Contains("m_cellPrefab_12/m_numberText: 2", shown);
+				Assert.DoesNotContain("m_cellPrefab_23/m_highlightImage", shown);
 				Assert.True(run.Press("PuzzleView.OnZoomSliderChanged 0"));
+				Assert.Contains("m_cellPrefab_0/m_numberText: 2", run.Execute("show"));
 				Assert.Contains("m_cellPrefab_23/m_highlightImage", run.Execute("show"));
 				Assert.DoesNotContain("m_cellPrefab_22/m_highlightImage", run.Execute("show"));
 			}
