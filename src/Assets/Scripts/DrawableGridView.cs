@@ -87,7 +87,7 @@ namespace LinkPix
                 pixels[i] = new Color(1.0f, 0.0f, 0.0f, 1f);
             }
 
-            m_gridTexture.SetPixels(0, 0, m_size, m_size, pixels);
+            m_gridTexture.SetPixels(0, 0, k_cellSize, k_cellSize, pixels);
             m_gridTexture.Apply();
         }
 

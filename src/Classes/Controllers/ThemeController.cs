@@ -343,6 +343,7 @@ namespace TelmeLor
 
 			// Encode texture into PNG
 			var screenshot = tex.EncodeToPNG();
+			Object.Destroy(tex);
 			callback.SafeInvoke(screenshot);
 		}
 

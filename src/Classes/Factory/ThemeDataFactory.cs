@@ -15,7 +15,7 @@ namespace TelmeLor
 
 		public Controller CreateTheme(ThemeView themeView, int themeIndex)
 		{
-			string themeID = "Theme_hall";
+			string themeID = m_themeDataLoader.GetAllItems().Find(theme => theme.m_themeIndex == themeIndex).m_id;
 			return CreateTheme(themeView, themeID);
 		}
 		public Controller CreateTheme(ThemeView themeView, string themeID)

@@ -345,6 +345,7 @@ namespace FrameworkOverlay
                     RefreshLanguage();
                 } else {
                     // Oh dear, that didn't work :(
+                    m_localisationService.OnLanguageChanged -= OnLanguageChanged;
                     m_overlayDirector.HideLoading(this);
                 }
             });

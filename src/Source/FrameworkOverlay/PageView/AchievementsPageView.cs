@@ -150,10 +150,10 @@ namespace FrameworkOverlay
 
                 Vector2 anchorMax = new Vector2(m_scrollableGroups.anchorMax.x, value);
                 m_anchorTween.Stop(false);
-                m_anchorTween = m_scrollableGroups.DOAnchorMax(anchorMax, k_tweenDuration);
+                m_anchorTween = m_scrollableGroups.DOAnchorMax(anchorMax, duration);
 
                 m_alphaTween.Stop(false);
-                m_alphaTween = DOTween.To(()=> m_conversionPanelCanvasGroup.alpha, (newAlpha) => m_conversionPanelCanvasGroup.alpha = newAlpha, alpha, k_tweenDuration).OnComplete(() => m_conversionPanel.SetActive(showConversion));
+                m_alphaTween = DOTween.To(()=> m_conversionPanelCanvasGroup.alpha, (newAlpha) => m_conversionPanelCanvasGroup.alpha = newAlpha, alpha, duration).OnComplete(() => m_conversionPanel.SetActive(showConversion));
             }
 
             callback.SafeInvoke();

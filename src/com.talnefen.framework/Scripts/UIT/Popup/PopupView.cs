@@ -27,7 +27,7 @@ namespace CoreFramework
         private InputService m_inputService;
         private bool m_backButtonEnabled = true;
         private bool m_listeningToBackButton = false;
-        private bool m_dismissRequested = false;
+        protected bool m_dismissRequested = false;
 
         protected virtual void Awake()
         {

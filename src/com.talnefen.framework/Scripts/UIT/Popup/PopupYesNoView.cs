@@ -23,14 +23,20 @@ namespace CoreFramework
         /// <summary>The confirm button's handler: decides yes, then dismisses.</summary>
         public override void OnConfirmPressed()
         {
-            m_confirmed = true;
+            if (!m_dismissRequested)
+            {
+                m_confirmed = true;
+            }
             base.OnConfirmPressed();
         }
 
         /// <summary>The cancel button's handler: decides no, then dismisses.</summary>
         public void OnCancelPressed()
         {
-            m_confirmed = false;
+            if (!m_dismissRequested)
+            {
+                m_confirmed = false;
+            }
             m_audioService.PlaySFX(AudioIdentifiers.k_buttonPressed);
             RequestDismiss();
         }

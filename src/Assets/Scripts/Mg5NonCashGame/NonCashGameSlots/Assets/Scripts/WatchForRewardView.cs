@@ -50,7 +50,7 @@ namespace TelmeLor
         }
         else
         {
-          OnAdWatched.SafeInvoke(true);
+          OnWatched(false);
         }
       }
     }

@@ -55,7 +55,7 @@ namespace FrameworkOverlay
 
 		public void SetInputText(string text)
 		{
-			m_validated = true;
+			m_validated = (m_inputField.text != text);
 			m_inputField.text = text;
 			m_inputField.caretPosition = text.Length;
 			m_inputField.stringPosition = text.Length;
