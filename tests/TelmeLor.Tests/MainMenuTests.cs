@@ -168,6 +168,28 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
+		public void ProgressOnTheServerOutlastsAFailedRetrievalWithoutTheDevicesCache()
+		{
+			string folder = GameRun.NewDataFolder();
+			FirstStart(folder);
+			SetUserData(folder, "Progression", "{\"Init\": true, \"Themes\": [{\"ThemeName\": \"hall\", \"StickersComplete\": \"0\"}]}");
+			// A device without the cache of the server's data, while the server's file host fails to answer at first
+			File.Delete(Path.Combine(folder, "persistent", "Save", "ServerDataService.json"));
+			string userData = UserDataFile(folder);
+			File.Move(userData, userData + ".away");
+			using (GameRun run = new GameRun(folder))
+			{
+				Assert.True(run.WaitUntil(() => run.Log.Contains("Retrieve Progress Failed")));
+				File.Move(userData + ".away", userData);
+				run.Wait(3.0f);
+			}
+			using (GameRun run = MainMenu(folder, firstStart: false))
+			{
+				Assert.Contains("Theme_hall/m_themeProgress: 3 puzzles - 1 completed", run.Execute("show"));
+			}
+		}
+
+		[Fact]
 		public void ARefusedReceiptOrAnUnknownProductCreditsNothing()
 		{
 			using (GameRun run = MainMenu(GameRun.NewDataFolder()))

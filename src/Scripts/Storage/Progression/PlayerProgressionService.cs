@@ -182,7 +182,7 @@ namespace FrameworkOverlay
 				{
 					Debug.LogWarning("Retrieve Progress Failed");
 					TryDisableAds();
-					InitialisePlayer();
+					RetrieveProgress();
 					OnConnected();
 				});
 		}
