@@ -72,7 +72,9 @@ namespace FrameworkOverlay
                 }
                 else
                 {
-                    ScheduleUpload();
+                    Action requestAfterUpload = () => RequestUpload(newData, callback, callbackError); // the running upload holds older data: ask again once it ends
+                    OnUploadSuccess += requestAfterUpload;
+                    OnUploadError += requestAfterUpload;
                 }
             }
             else
@@ -210,15 +212,19 @@ namespace FrameworkOverlay
         private void TriggerUploadSuccess()
         {
             m_uploading = false;
-            OnUploadSuccess.SafeInvoke();
+            Action callbacks = OnUploadSuccess;
             OnUploadSuccess = null;
+            OnUploadError = null;
+            callbacks.SafeInvoke();
         }
 
         private void TriggerUploadError()
         {
             m_uploading = false;
-            OnUploadError.SafeInvoke();
+            Action callbacks = OnUploadError;
+            OnUploadSuccess = null;
             OnUploadError = null;
+            callbacks.SafeInvoke();
         }
         //=================================================
         #endregion
