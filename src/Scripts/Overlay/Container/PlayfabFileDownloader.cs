@@ -62,6 +62,10 @@ namespace FrameworkOverlay
 			bool found = false;
 			foreach (var kvp in result.Metadata)
 			{
+				if (m_fileName != string.Empty && kvp.Key != m_fileName)
+				{
+					continue;
+				}
 				found = true;
 				GetActualFile(kvp.Value);
 				break;
