@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 using CoreFramework;
 using FrameworkOverlay;
@@ -65,6 +67,38 @@ namespace TelmeLor.Tests
 				Func<string[]> queued = () => CloudScriptCalls(run).Where(c => c.StartsWith("first") || c.StartsWith("second")).ToArray();
 				Assert.True(run.WaitUntil(() => queued().Length == 2));
 				Assert.Equal(new[] { "first null", "second null" }, queued());
+			}
+		}
+
+		[Fact]
+		public void SavedDatesReadBackTheSameUnderAnotherLocale()
+		{
+			string folder = GameRun.NewDataFolder();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				StartupTests.FirstStart(folder);
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				using (GameRun run = StartInMainMenu(folder))
+				{
+					Assert.Equal(3, Regex.Matches(run.Log, "Notification \\d+ cancelled").Count);
+					Assert.DoesNotContain("[Exception]", run.Log);
+				}
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void ProgressionEventWithOneLevelReachesAnalytics()
+		{
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
+			{
+				run.Service("FrameworkOverlay.MetricsService").LogProgressStartEvent(new[] { "hall" });
+				Assert.Contains("GameAnalytics: NewProgressionEvent(Start, hall)", run.Log);
 			}
 		}
 

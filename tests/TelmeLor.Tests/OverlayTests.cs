@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace TelmeLor.Tests
@@ -128,6 +129,20 @@ namespace TelmeLor.Tests
 				Assert.True(run.Press("OverlayLocalDirector.OnExitOverlay"));
 				Shows(run, "m_hintPurchaseText[0]: 10 indices pour 15 crédits");
 				Assert.DoesNotContain("[Exception]", run.Log);
+			}
+		}
+
+		[Fact]
+		public void ProfileScoreCountsEachGameOnce()
+		{
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
+			{
+				dynamic server = run.Service("FrameworkOverlay.ServerDataService");
+				Dictionary<string, object> game = new Dictionary<string, object> { { "Achievements", new List<object> { 0L } } };
+				server.UpdateGlobalData("TelmeLor", game);
+				server.UpdateGlobalData("Profile", new Dictionary<string, object> { { "GameList", new Dictionary<string, object> { { "TelmeLor", game } } } });
+				Open(run, "Profile");
+				Shows(run, "m_profileItem/m_score: 1 trophies");
 			}
 		}
 

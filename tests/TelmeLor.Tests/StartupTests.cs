@@ -52,8 +52,9 @@ namespace TelmeLor.Tests
 			using (GameRun run = new GameRun(folder, serverReachable: false))
 			{
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("You need an Internet connection")));
-				run.Wait(5.0f);
+				run.Wait(20.0f);
 				Assert.Equal("Startup", run.ActiveScene);
+				Assert.Single(Regex.Matches(run.Log, "Login result - NoConnection"));
 
 				run.SetStatic("PlayFab.PlayFabStandIn", "Reachable", true);
 				Assert.True(run.Press("PopupView.OnConfirmPressed"));
@@ -62,6 +63,19 @@ namespace TelmeLor.Tests
 				Assert.True(run.WaitUntil(() => run.ActiveScene == k_mainMenu));
 				Assert.Contains("Login result - NewAccount", run.Log);
 				Assert.DoesNotContain("[Exception]", run.Log);
+			}
+		}
+
+		[Fact]
+		public void RestartAfterTheLoginConnectsAgain()
+		{
+			using (GameRun run = MainMenuTests.MainMenu(GameRun.NewDataFolder()))
+			{
+				dynamic connection = run.Service("FrameworkOverlay.ConnectionService");
+				bool connected = false;
+				connection.Restart();
+				connection.CallWhenConnected((System.Action)(() => connected = true));
+				Assert.True(run.WaitUntil(() => connected));
 			}
 		}
 

@@ -179,6 +179,12 @@ namespace CoreFramework.Json
 				return date;
 			}
 
+			DateTime roundTrip;
+			if (DateTime.TryParseExact(AsString(data), "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out roundTrip))
+			{
+				return roundTrip;
+			}
+
 			return DateTime.Parse(AsString(data), CultureInfo.CurrentCulture);
 		}
 
@@ -391,7 +397,7 @@ namespace CoreFramework.Json
 					writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
 					break;
 				case DateTime date:
-					writer.WriteStringValue(date.ToString(CultureInfo.CurrentCulture));
+					writer.WriteStringValue(date.ToString("o", CultureInfo.InvariantCulture));
 					break;
 				case Vector2 vector:
 					writer.WriteStartObject();

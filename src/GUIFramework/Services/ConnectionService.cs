@@ -36,6 +36,7 @@ namespace FrameworkOverlay
 		private int m_facebookAttempts = 0;
 		private bool m_serverTimeOnline;
 		private float m_loginTimer = 0.0f;
+		private bool m_loginPending = false;
 		private int m_loginAttempts = 0;
 
 		public bool m_initialised
@@ -309,9 +310,11 @@ namespace FrameworkOverlay
 		private void StartLoggingIn()
 		{
 			Debug.LogWarning("StartLoggingIn");
+			m_loginTimer = 0.0f;
+			m_loginPending = false;
 			
 			// Don't log in again
-			if (m_loggedIn)			{ return; }
+			if (m_loggedIn)			{ m_fsm.ExecuteAction(ConnectionFSM.Action.Continue); return; }
 
 			// Abort if we've timed out
 			if (m_loginAttempts >= k_loginAttempts)
@@ -340,9 +343,11 @@ namespace FrameworkOverlay
 			}
 			
 			// Log in
+			m_loginPending = true;
 			m_loginService.Login((LoginAccountResult result) => 
 			{
 				Debug.LogWarning("Login result - " + result);
+				m_loginPending = false;
 				if (m_loggedIn)
 				{
 					Debug.LogWarning("Already logged in");
@@ -432,7 +437,8 @@ namespace FrameworkOverlay
 		
 		private void UpdateLoggingIn()
 		{
-			// Update counter
+			// Update counter while a login waits for its result
+			if (!m_loginPending)	{ return; }
 			m_loginTimer += Time.deltaTime;
 			if (m_loginTimer >= k_loginTimeout)
 			{

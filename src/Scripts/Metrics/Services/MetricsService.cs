@@ -305,7 +305,7 @@ namespace FrameworkOverlay
 			if (progress.Length > 3)
 				Debug.LogWarning("There are too many params for this event. Please send 3 params max.");
 
-			if (progress.Length > 1)
+			if (progress.Length > 0)
 			{
 				// Get the score in param
 				int score = 0;
@@ -325,7 +325,7 @@ namespace FrameworkOverlay
 							progressList.Add(progress[i]);
 						}
 					}
-					else if (i < progress.Length - 1)
+					else if (i < progress.Length)
 					{
 						progressList.Add(progress[i]);
 					}

@@ -42,7 +42,7 @@ namespace FrameworkOverlay
                 JsonDictionary data = new JsonDictionary()
                 {
                     { k_keyID, m_id },
-                    { k_keyDate, m_fireDate.ToString() },
+                    { k_keyDate, m_fireDate },
                 };
 
                 return data;

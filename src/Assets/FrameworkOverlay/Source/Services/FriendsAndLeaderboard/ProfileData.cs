@@ -179,7 +179,7 @@ namespace FrameworkOverlay
                 { k_keyDisplayName, m_displayName },
                 { k_keyTags, JsonWrapper.SerializeListOfTypes(m_tags) },
                 { k_keyPictureID, m_pictureID },
-                { k_keyLastRetrieved, m_lastRetrieved.ToString() }
+                { k_keyLastRetrieved, m_lastRetrieved }
             };
 
             if (!string.IsNullOrEmpty(m_facebookID))
@@ -235,6 +235,7 @@ namespace FrameworkOverlay
 
         public void ClearGames()
         {
+            m_overallScore = 0;
             m_gamesDetail.Clear();
         }
 

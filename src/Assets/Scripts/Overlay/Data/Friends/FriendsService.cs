@@ -324,7 +324,7 @@ namespace FrameworkOverlay
 					}, (result) =>
 					{
 						bool success = result.IsSuccess();
-						m_dirty      = success;
+						m_dirty      |= success;
 						callback.SafeInvoke(success);
 
 					}, (error) =>
