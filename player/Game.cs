@@ -130,9 +130,18 @@ namespace Player
 					continue;
 				}
 				int next = 0;
-				object[] values = method.GetParameters().Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData()
-					: next < args.Length ? Convert(args[next++], p.ParameterType) : p.DefaultValue).ToArray();
-				object result = method.Invoke(component, values);
+				object result;
+				try
+				{
+					object[] values = method.GetParameters().Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData()
+						: next < args.Length ? Convert(args[next++], p.ParameterType) : p.DefaultValue).ToArray();
+					result = method.Invoke(component, values);
+				}
+				catch (Exception exception)
+				{
+					// An argument of the wrong type, or the method's own failure, is this line's error: the player reads on
+					return "error: " + (exception is TargetInvocationException ? exception.InnerException : exception).Message;
+				}
 				return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
 			}
 			return "no public " + methodName + " with " + args.Length + " arguments on " + component.GetType().Name;

@@ -171,6 +171,8 @@ namespace TelmeLor.Tests
 					Link(run, path);
 				}
 				Assert.True(run.Press("PuzzleView.OnZoomSliderChanged 0.5"));
+				// A level that is no number is that line's error, and the game reads on
+				Assert.StartsWith("error: ", run.Execute("call PuzzleView.OnZoomSliderChanged half"));
 				// 5 cells across the 1024 board: 204.8 each
 				dynamic board = Objects(run).First(o => o.name == "m_gridView");
 				Assert.Equal(1.0 + 0.5 * 150.0 / 204.8, (double)board.transform.localScale.x, 4);
@@ -195,9 +197,18 @@ namespace TelmeLor.Tests
 			using (GameRun run = OpenPuzzle(folder))
 			{
 				Link(run, 0, 5);
+				dynamic oldHintsText = ((IEnumerable<object>)run.Type("UnityEngine.Host").GetMethod("ComponentsOf").Invoke(null, new object[] { Objects(run).First(o => o.name == "m_hintsInfoText") })).Cast<dynamic>().Last();
 				Assert.True(run.Press("PuzzleButtonComponent@m_resetButton.OnClicked"));
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
 				Assert.Equal("[]", Links(folder));
+
+				// The reloaded puzzle (cells from 25 on) alone opens its hints menu: the view left by the reset stays as it was
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_cellPrefab_49")));
+				run.Wait(1.0f);
+				Assert.True(run.Press("PuzzleView.OnHintTapped"));
+				Tap(run, "OnPointerDown", 27);
+				Assert.Contains("m_hintsMenuView/m_hintsInfoText: 0 hints - 0 credits", run.Execute("show"));
+				Assert.True(string.IsNullOrEmpty((string)oldHintsText.text));
 			}
 		}
 

@@ -60,12 +60,14 @@ namespace TelmeLor.Tests
 
 			GameObject first = poolService.Spawn(prefab, Vector3.zero, Quaternion.identity);
 			GameObject second = poolService.Spawn(prefab, Vector3.zero, Quaternion.identity);
+			first.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
 			poolService.Despawn(first);
 
 			Assert.NotEqual(first.name, second.name);
 			Assert.False(first.activeSelf);
 			Assert.Same(first, poolService.Spawn(prefab, Vector3.zero, Quaternion.identity));
 			Assert.True(first.activeSelf);
+			Assert.Equal(0f, first.transform.localEulerAngles.z);
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace CoreFramework
@@ -14,7 +15,15 @@ namespace CoreFramework
 		public static Coroutine PlayAnimation(this Animator animator, string animationName, Action callback = null)
 		{
 			animator.Play(animationName);
-			return GlobalDirector.WaitFor(animator.GetCurrentAnimatorStateInfo(0).length, callback);
+			return GlobalDirector.ExecuteCoroutine(WaitForStateRoutine(animator, callback));
+		}
+
+		// The animator enters the played state when it next updates: its length is read a frame later
+		private static IEnumerator WaitForStateRoutine(Animator animator, Action callback)
+		{
+			yield return null;
+			yield return new WaitForSeconds(animator.GetCurrentAnimatorStateInfo(0).length);
+			callback.SafeInvoke();
 		}
 	}
 }

@@ -49,6 +49,13 @@ namespace UnityEngine
 			}
 		}
 
+		// The world rotation: the Euler angles added up the hierarchy (the UI turns about z alone).
+		public Quaternion rotation
+		{
+			get { return new Quaternion(m_parent is null ? m_localEulerAngles : m_parent.rotation.m_eulerAngles + m_localEulerAngles); }
+			set { m_localEulerAngles = m_parent is null ? value.m_eulerAngles : value.m_eulerAngles - m_parent.rotation.m_eulerAngles; }
+		}
+
 		public Transform parent
 		{
 			get { return m_parent; }

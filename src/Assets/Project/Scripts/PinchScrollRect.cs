@@ -12,6 +12,8 @@ public class PinchScrollRect : ScrollRect
 
     private bool m_blockPan;
     private bool m_blockZoom;
+    private bool m_panDisabled;
+    private bool m_scrolling;
 
     private float m_zoomLevel;
     private float zoomSpeedPinch = 0.003f;
@@ -32,7 +34,7 @@ public class PinchScrollRect : ScrollRect
 
     public void Enable(bool enable, bool disableObject)
     {
-        if (this.enabled == enable)
+        if (this.enabled == enable && m_panDisabled == !enable)
         {
             return;
         }
@@ -42,7 +44,7 @@ public class PinchScrollRect : ScrollRect
             this.enabled = enable;
         }
 
-        m_blockPan = !enable;
+        m_blockPan = m_panDisabled = !enable;
     }
 
     public override void OnBeginDrag(PointerEventData eventData)
@@ -57,6 +59,7 @@ public class PinchScrollRect : ScrollRect
             return;
         }
         OnScrollBegin.SafeInvoke();
+        m_scrolling = true;
         base.OnBeginDrag(eventData);
     }
 
@@ -78,7 +81,11 @@ public class PinchScrollRect : ScrollRect
     public override void OnEndDrag(PointerEventData eventData)
     {
         Debug.Log("OnEndDrag");
-        OnScrollEnd.SafeInvoke();
+        if (m_scrolling)
+        {
+            m_scrolling = false;
+            OnScrollEnd.SafeInvoke();
+        }
         base.OnEndDrag(eventData);
     }
 
@@ -111,7 +118,7 @@ public class PinchScrollRect : ScrollRect
         }
         else
         {
-            m_blockPan = false;
+            m_blockPan = m_panDisabled;
         }
     }
 

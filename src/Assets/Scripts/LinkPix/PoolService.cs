@@ -42,6 +42,7 @@ namespace LinkPix
 			GameObject instance = despawned.Count > 0 ? despawned.Pop() : CreateInstance(prefab);
 
 			instance.transform.position = position;
+			instance.transform.rotation = rotation;
 			instance.SetActive(true);
 			return instance;
 		}

@@ -201,6 +201,7 @@ namespace LinkPix
                     if (confirmed)
                     {
                         m_progressData.Reset();
+                        GlobalDirector.Service<PowerupService>().OnShowHintsMenuRequested -= ShowHintsMenu;
                         m_sceneService.SwitchToScene(SceneIdentifiers.k_linkPix);
                     }
                 };

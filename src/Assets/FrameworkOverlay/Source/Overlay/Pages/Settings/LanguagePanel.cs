@@ -49,7 +49,7 @@ namespace FrameworkOverlay
                     languageItemGameObject.name = flagSprite.name;
                     LanguageItem languageItem = languageItemGameObject.GetComponent<LanguageItem>();
                     languageItem.Initialise(flagSprite, language);
-                    languageItem.OnLanguageSelected += OnLanguageChangeRequested;
+                    languageItem.OnLanguageSelected += OnLanguageSelected;
                 }
                 else
                 {
