@@ -208,7 +208,7 @@ namespace TelmeLor.Tests
 				Assert.True(run.Press("PuzzleView.OnHintTapped"));
 				Tap(run, "OnPointerDown", 27);
 				Assert.Contains("m_hintsMenuView/m_hintsInfoText: 0 hints - 0 credits", run.Execute("show"));
-				Assert.True(string.IsNullOrEmpty((string)oldHintsText.text));
+				Assert.Equal("", (string)oldHintsText.text ?? "");
 			}
 		}
 
