@@ -21,6 +21,7 @@ namespace FrameworkOverlay
     private Dictionary<string, InventoryItem> m_items  = new Dictionary<string, InventoryItem>();
 
     private bool m_updateInventory;
+    private bool m_inventoryLoaded;
 
     public Callback OnInventoryLoaded = new Callback();
 
@@ -38,7 +39,7 @@ namespace FrameworkOverlay
 
     public override void ServiceUpdate()
     {
-      if(m_updateInventory)
+      if(m_updateInventory && m_inventoryLoaded)
       {
         m_updateInventory = false;
         UpdateInventoryData();
@@ -188,6 +189,11 @@ namespace FrameworkOverlay
     {
       InventoryItem item = GetItem(itemID);
 
+      if(item == null)
+      {
+        return;
+      }
+
       int currentQuantity = item.m_quantity;
       int newQuantity = currentQuantity - quantity;
 
@@ -233,9 +239,10 @@ namespace FrameworkOverlay
         {
           InventoryItem item = new InventoryItem(entry.Key, 1);
           item.Deserialize(entry.Value);
-          m_items.Add(entry.Key, item);
+          Deposit(item);
         }
 
+        m_inventoryLoaded = true;
         OnInventoryLoaded.SafeInvoke();
       },
       null);

@@ -93,10 +93,12 @@ namespace TelmeLor.Tests
 				inventory.Withdraw("Key", 1);
 				inventory.Deposit("Gem", 1);
 				inventory.Withdraw("Gem", 5);
+				inventory.Withdraw("Coin", 1);
 
 				Assert.True(inventory.CanAfford("Key", 2));
 				Assert.False(inventory.CanAfford("Key", 3));
 				Assert.Equal(0, inventory.GetItemQuantity("Gem"));
+				Assert.Equal(0, inventory.GetItemQuantity("Coin"));
 				run.Wait(3.0f);
 			}
 
@@ -105,6 +107,14 @@ namespace TelmeLor.Tests
 				dynamic inventory = run.Service("FrameworkOverlay.InventoryService");
 				Assert.True(run.WaitUntil(() => inventory.GetItemQuantity("Key") == 2));
 				Assert.False(inventory.CanAfford("Gem", 1));
+			}
+
+			using (GameRun run = new GameRun(folder))
+			{
+				Assert.True(run.WaitUntil(() => run.Service("FrameworkOverlay.InventoryService") != null));
+				dynamic inventory = run.Service("FrameworkOverlay.InventoryService");
+				inventory.Deposit("Key", 1);
+				Assert.True(run.WaitUntil(() => inventory.GetItemQuantity("Key") == 3));
 			}
 		}
 
