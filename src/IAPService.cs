@@ -109,6 +109,9 @@ namespace FrameworkOverlay
             PurchaseDelegate.SafeInvoke(PurchaseStatus.InvalidReceipt);
             
           }
+
+          // Left open with the store until the server has validated the receipt: OnPurchaseComplete confirms it
+          return PurchaseProcessingResult.Pending;
       }
       else
       {
@@ -336,6 +339,8 @@ namespace FrameworkOverlay
         {
           m_transactionService.Reward(product.m_rewards);
         }
+
+        m_storeController.ConfirmPendingPurchase(m_storeController.products.WithID(product.m_id));
 
         OnPurchaseMade.SafeInvoke();
       }

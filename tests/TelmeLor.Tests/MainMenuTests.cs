@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -119,6 +120,7 @@ namespace TelmeLor.Tests
 				Press(run, "OnIAPPurchasePressed credits_500");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: Your credits have been added.")));
 				Assert.Contains("m_creditAmountText: 500 credits", run.Execute("show"));
+				Assert.Empty(PendingPurchases(run));
 				Assert.Contains("Unity Ads: banner hidden", run.Log);
 				run.Wait(1.0f);
 			}
@@ -175,6 +177,7 @@ namespace TelmeLor.Tests
 				run.SetStatic("UnityEngine.Purchasing.UnityIAPStandIn", "NextPurchasePaid", true);
 				Press(run, "OnIAPPurchasePressed credits_100");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_bodyText: The store's receipt could not be validated.")));
+				Assert.Equal(new[] { "credits_100" }, PendingPurchases(run));
 				Assert.True(run.Press("PopupYesNoView.OnConfirmPressed"));
 				Press(run, "OnIAPPurchasePressed credits_999");
 				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("You have not been charged.")));
@@ -192,6 +195,12 @@ namespace TelmeLor.Tests
 			}
 			Assert.True(run.WaitUntil(() => run.Execute("show").Contains(k_ready)));
 			return run;
+		}
+
+		/// <summary>The paid purchases that the game has left open with the store, not yet confirmed.</summary>
+		private static List<string> PendingPurchases(GameRun run)
+		{
+			return (List<string>)run.GetStatic("UnityEngine.Purchasing.UnityIAPStandIn", "PendingPurchases");
 		}
 
 		private static void Press(GameRun run, string handler)

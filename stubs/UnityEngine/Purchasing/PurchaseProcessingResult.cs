@@ -3,6 +3,7 @@ namespace UnityEngine.Purchasing
 {
 	public enum PurchaseProcessingResult
 	{
-		Complete
+		Complete,
+		Pending
 	}
 }

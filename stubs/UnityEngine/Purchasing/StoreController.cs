@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP's store controller (UnityEngine.Purchasing, billing): every payment is declined, except the one
-// that a test's own call (UnityIAPStandIn.NextPurchasePaid) pays; that purchase gets a Google Play receipt.
+// that a test's own call (UnityIAPStandIn.NextPurchasePaid) pays; that purchase gets a Google Play receipt. A purchase that
+// the game leaves pending stays in UnityIAPStandIn.PendingPurchases until the game confirms it.
 using System;
 using System.Text.Json;
 
@@ -29,11 +30,15 @@ namespace UnityEngine.Purchasing
 			string json = JsonSerializer.Serialize(new { orderId, productId = product.definition.storeSpecificId, purchaseState = 0 });
 			string payload = JsonSerializer.Serialize(new { json, signature = Convert.ToBase64String(Guid.NewGuid().ToByteArray()) });
 			product.receipt = JsonSerializer.Serialize(new { Store = StandardPurchasingModule.k_store, TransactionID = orderId, Payload = payload });
-			m_listener.ProcessPurchase(new PurchaseEventArgs(product));
+			if (m_listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
+			{
+				UnityIAPStandIn.PendingPurchases.Add(product.definition.id);
+			}
 		}
 
 		public void ConfirmPendingPurchase(Product product)
 		{
+			UnityIAPStandIn.PendingPurchases.Remove(product.definition.id);
 			product.receipt = null;
 		}
 	}
