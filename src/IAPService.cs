@@ -130,6 +130,7 @@ namespace FrameworkOverlay
       if((reason == PurchaseFailureReason.DuplicateTransaction) || (reason == PurchaseFailureReason.ExistingPurchasePending))
       {
         m_storeController.ConfirmPendingPurchase(product);
+        PurchaseDelegate.SafeInvoke(PurchaseStatus.Failed);
       }
       else
       {
@@ -146,7 +147,7 @@ namespace FrameworkOverlay
     }
 
     /// <summary>
-    /// Used to register when the server catalog has been loaded
+    /// Used to register when the server catalog has been loaded, or could not be
     /// </summary>
     public void CallWhenInitialised(Action callback)
     {
@@ -250,6 +251,9 @@ namespace FrameworkOverlay
       (PlayFabError error) =>
       {
         Debug.LogError("Error requesting IAP catalog: " + error.ErrorMessage);
+
+        OnInitialised.SafeInvoke();
+        m_initialised = true;
       });
     }
 

@@ -25,6 +25,22 @@ namespace TelmeLor.Tests
 		}
 
 		[Fact]
+		public void ProductsAreListedWhenTheServerCannotGiveTheirCosts()
+		{
+			using (GameRun run = new GameRun(GameRun.NewDataFolder()))
+			{
+				StartupTests.AnswerLegalPopups(run);
+				Assert.True(run.WaitUntil(() => run.Log.Contains("StartDone")));
+				run.SetStatic("PlayFab.PlayFabStandIn", "Reachable", false);
+				Assert.True(run.WaitUntil(() => run.Log.Contains("Error requesting IAP catalog")));
+				run.SetStatic("PlayFab.PlayFabStandIn", "Reachable", true);
+				Assert.True(run.WaitUntil(() => run.ActiveScene == "MainMenu"));
+				Assert.True(run.Press("SceneChangeButton.OnSceneChangeTapped"));
+				Assert.True(run.WaitUntil(() => run.Execute("show").Contains("m_iapHolder/credits_500/m_cost: $4.99")));
+			}
+		}
+
+		[Fact]
 		public void BuyingAPowerupAsksToConfirmThenSpendsTheCreditsAndGivesTheHints()
 		{
 			using (GameRun run = Shop(GameRun.NewDataFolder(), true))
