@@ -109,6 +109,9 @@ namespace FrameworkOverlay
             PurchaseDelegate.SafeInvoke(PurchaseStatus.InvalidReceipt);
             
           }
+
+          // Left open with the store until the server has validated the receipt: OnPurchaseComplete confirms it
+          return PurchaseProcessingResult.Pending;
       }
       else
       {
@@ -127,6 +130,7 @@ namespace FrameworkOverlay
       if((reason == PurchaseFailureReason.DuplicateTransaction) || (reason == PurchaseFailureReason.ExistingPurchasePending))
       {
         m_storeController.ConfirmPendingPurchase(product);
+        PurchaseDelegate.SafeInvoke(PurchaseStatus.Failed);
       }
       else
       {
@@ -143,7 +147,7 @@ namespace FrameworkOverlay
     }
 
     /// <summary>
-    /// Used to register when the server catalog has been loaded
+    /// Used to register when the server catalog has been loaded, or could not be
     /// </summary>
     public void CallWhenInitialised(Action callback)
     {
@@ -247,6 +251,9 @@ namespace FrameworkOverlay
       (PlayFabError error) =>
       {
         Debug.LogError("Error requesting IAP catalog: " + error.ErrorMessage);
+
+        OnInitialised.SafeInvoke();
+        m_initialised = true;
       });
     }
 
@@ -336,6 +343,8 @@ namespace FrameworkOverlay
         {
           m_transactionService.Reward(product.m_rewards);
         }
+
+        m_storeController.ConfirmPendingPurchase(m_storeController.products.WithID(product.m_id));
 
         OnPurchaseMade.SafeInvoke();
       }
