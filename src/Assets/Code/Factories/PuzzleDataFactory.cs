@@ -27,7 +27,7 @@ namespace LinkPix
 
         public PuzzleController CreatePuzzle(PuzzleView puzzleView, PuzzleData puzzleData)
         {
-            return new PuzzleController((LocalDirector)m_ownerDirector, puzzleView, puzzleData);
+            return new PuzzleController(m_ownerDirector, puzzleView, puzzleData);
         }
     }
 }

@@ -179,9 +179,9 @@ namespace FrameworkOverlay
             string typeString = type.ToString();
             if (m_notifications.ContainsKey(typeString))
             {
-                foreach (NotificationData datas in m_notifications[typeString])
+                foreach (NotificationData notificationData in m_notifications[typeString])
                 {
-                    Cancel(type, datas.m_id);
+                    Cancel(type, notificationData.m_id);
                 }
 
                 m_notifications[typeString].Clear();

@@ -401,13 +401,13 @@ namespace FrameworkOverlay
             m_globalData.m_playerID = m_loginService.m_playFabID;
             m_globalData.m_fileName = k_globalFileName;
             m_globalData.RetrieveData = (string playerID, Action<Dictionary<string, object>> callback, Action callbackError) => RetrieveGlobalDataForUser(playerID, callback, callbackError);
-            m_globalData.UploadData = delegate(Action<bool> acvtion) { UpdateGlobalData(acvtion); };
+            m_globalData.UploadData = delegate(Action<bool> action) { UpdateGlobalData(action); };
             m_globalData.SaveData = delegate () { SaveData(); };
 
             m_userData.m_playerID = m_loginService.m_titleAccountID;
             m_userData.m_fileName = k_userFileName;
             m_userData.RetrieveData = (string playerID, Action<Dictionary<string, object>> callback, Action callbackError) => RetrieveDataForUser(playerID, callback, callbackError);
-            m_userData.UploadData = delegate (Action<bool> acvtion) { UpdateUserData(acvtion); };
+            m_userData.UploadData = delegate (Action<bool> action) { UpdateUserData(action); };
             m_userData.SaveData = delegate () { SaveData(); };
 
             m_titleData.RetrieveData = (string key, Action<Dictionary<string, object>> callback, Action callbackError) => RetrieveDataForTitle(key, callback, callbackError);

@@ -93,8 +93,8 @@ namespace CoreFramework
                 m_url = Json.JsonWrapper.AsString(DictionaryUtils.GetValueOrDefault(deserializedResource, k_keyURL, string.Empty));
                 m_type = Json.JsonWrapper.AsString(DictionaryUtils.GetValueOrDefault(deserializedResource, k_keyType, string.Empty));
                 m_checksum = Json.JsonWrapper.AsString(DictionaryUtils.GetValueOrDefault(deserializedResource, k_keyChecksum, string.Empty));
-                m_autoDownload = Json.JsonWrapper.AsBool(DictionaryUtils.GetValueOrDefault(deserializedResource, k_keyAutoDownload, (object)false));
-                m_masterManifest = Json.JsonWrapper.AsBool(DictionaryUtils.GetValueOrDefault(deserializedResource, ResourceDownloaderService.k_keyMasterManifest, (object)false));
+                m_autoDownload = Json.JsonWrapper.AsBool(DictionaryUtils.GetValueOrDefault(deserializedResource, k_keyAutoDownload, false));
+                m_masterManifest = Json.JsonWrapper.AsBool(DictionaryUtils.GetValueOrDefault(deserializedResource, ResourceDownloaderService.k_keyMasterManifest, false));
 
                 string serializedDate = Json.JsonWrapper.AsString(DictionaryUtils.GetValueOrDefault(deserializedResource, k_keyDate, string.Empty));
                 if (serializedDate != string.Empty)
@@ -112,7 +112,7 @@ namespace CoreFramework
             public Action<byte[]> m_callbackData;
             public int m_index = 1;
             public int m_batchAmount = 1;
-            public int m_retryAmount = 3;
+            public int m_retryAmount = k_retryAmount;
         }
 
         private class DownloadQueue
