@@ -224,13 +224,13 @@ namespace FrameworkOverlay
         }
 
         void RefreshDisplayName() {
-            string placehodlerText = string.Empty;
+            string placeholderText = string.Empty;
 
             if(m_profileData.m_displayName == string.Empty) {
-                placehodlerText = m_localisationService.GetFrameworkText(k_enterName);
+                placeholderText = m_localisationService.GetFrameworkText(k_enterName);
             }
 
-            m_profilePageView.SetPlaceholderText(placehodlerText);
+            m_profilePageView.SetPlaceholderText(placeholderText);
             m_profilePageView.RefreshDisplayName();
         }
 

@@ -125,9 +125,9 @@ namespace FrameworkOverlay
                                     }
                                     else
                                     {
-                                        PopupView successPopup = m_popupService.QueuePopup(PopupIdentifiers.k_popupInfo, true);
-                                        successPopup.SetHeaderText(LocalisationExtension.LocaliseFramework("ErrorHeader"));
-                                        successPopup.SetBodyText(LocalisationExtension.LocaliseFramework("ErrorBody"));
+                                        PopupView errorPopup = m_popupService.QueuePopup(PopupIdentifiers.k_popupInfo, true);
+                                        errorPopup.SetHeaderText(LocalisationExtension.LocaliseFramework("ErrorHeader"));
+                                        errorPopup.SetBodyText(LocalisationExtension.LocaliseFramework("ErrorBody"));
                                     }
 
                                     m_overlayDirector.HideLoading(this, true);

@@ -94,7 +94,7 @@ namespace FrameworkOverlay
 
         public void RefreshAchievements(List<AchievementModel> achievements)
         {
-            List<AchievementModel> achievementsUnlocked = achievements.FindAll((item) => {bool unlocked = true; return item.m_unlocked == unlocked; });
+            List<AchievementModel> achievementsUnlocked = achievements.FindAll((item) => { return item.m_unlocked; });
             m_currencyPanel.SetAchievementsAmount(achievementsUnlocked.Count, achievements.Count);
 
             foreach (AchievementItemView achievementItem in m_achievementItems)

@@ -147,7 +147,7 @@ namespace LinkPix
                 m_metricsService.LogEvent("Puzzle", m_levelID, "complete");
             };
 
-            m_gridController.OnSolutionAvaialableChange += (bool available) =>
+            m_gridController.OnSolutionAvailableChange += (bool available) =>
             {
                 if (available)
                 {

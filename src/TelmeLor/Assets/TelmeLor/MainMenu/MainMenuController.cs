@@ -123,7 +123,7 @@ namespace TelmeLor
         {
             m_localisationService = GlobalDirector.Service<LocalisationService>();
             m_metricsService = GlobalDirector.Service<MetricsService>();
-            m_localisationService.OnLanguageChanged += SetOnLanuageChange;
+            m_localisationService.OnLanguageChanged += SetOnLanguageChange;
 
             m_mainMenuView.Initialise();
             m_mainMenuView.SetSaleObjectsVisible(false);
@@ -195,14 +195,14 @@ namespace TelmeLor
                 m_mainMenuView.PreviousMenu();
             };
 
-            m_mainMenuView.m_rewardedAd.OnAdWatched += (bool sucess) => {
-                if (sucess)
+            m_mainMenuView.m_rewardedAd.OnAdWatched += (bool success) => {
+                if (success)
                 {
                     UpdateBankText();
                 }
             };
-            m_mainMenuView.m_hintRewardedAd.OnAdWatched += (bool sucess) => {
-                if (sucess)
+            m_mainMenuView.m_hintRewardedAd.OnAdWatched += (bool success) => {
+                if (success)
                 {
                     UpdateBankText();
                 }
@@ -337,8 +337,7 @@ namespace TelmeLor
 
         private void ShowConfirmPopup(string itemName, int cost, int reward, Action callbackConfirmed, Action callbackCancelled = null)
         {
-            var popup = m_popupService.QueuePopup(PopupIdentifiers.k_popupGameQuestion, true);
-            var popupYesNoView = popup as PopupYesNoView;
+            var popupYesNoView = m_popupService.QueuePopup(PopupIdentifiers.k_popupGameQuestion, true) as PopupYesNoView;
 
             popupYesNoView.SetHeaderText(m_localisationService.GetGameText("ConfirmHintPurchaseHeader"));
             var costStr = string.Format("{0} {1}", cost, m_localisationService.GetGameText("CreditsText"));
@@ -401,7 +400,7 @@ namespace TelmeLor
             Debug.Log("Load Theme");
             ThemeLocalDirector.s_themeData = themeData;
             m_sceneService.SwitchToScene(SceneIdentifiers.k_theme);
-            m_localisationService.OnLanguageChanged -= SetOnLanuageChange;
+            m_localisationService.OnLanguageChanged -= SetOnLanguageChange;
             GlobalDirector.Service<AdService>().HideBanner();
         }
 
@@ -418,7 +417,7 @@ namespace TelmeLor
 
         #region helper methods
 
-        private void SetOnLanuageChange()
+        private void SetOnLanguageChange()
         {
             m_languageChanged = true;
         }
@@ -428,7 +427,7 @@ namespace TelmeLor
             if (m_languageChanged)
             {
                 var localisationService = GlobalDirector.Service<LocalisationService>();
-                localisationService.OnLanguageChanged -= SetOnLanuageChange;
+                localisationService.OnLanguageChanged -= SetOnLanguageChange;
                 m_sceneService.SwitchToScene(SceneIdentifiers.k_mainMenu);
             }
         }

@@ -21,7 +21,7 @@ namespace LinkPix
         private AudioService m_audioService;
         public event System.Action<int> OnLinkLengthChanged;
         public event System.Action OnPuzzleComplete;
-        public event System.Action<bool> OnSolutionAvaialableChange;
+        public event System.Action<bool> OnSolutionAvailableChange;
         public event System.Action<List<List<CellController>>> OnRequestSave;
         public event System.Action<CellController> OnRequestCellSolution;
         public GridView m_gridView {get; private set;}
@@ -683,11 +683,11 @@ namespace LinkPix
         {
             if(GetAvailableSolution() == null)
             {
-                OnSolutionAvaialableChange.Invoke(false);
+                OnSolutionAvailableChange.Invoke(false);
             }
             else
             {
-                OnSolutionAvaialableChange.Invoke(true);
+                OnSolutionAvailableChange.Invoke(true);
             }
         }
 
