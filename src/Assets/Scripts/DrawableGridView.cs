@@ -81,7 +81,7 @@ namespace LinkPix
 
         public void SetGridCellColour()
         {
-            Color[] pixels = new Color[12 * 12];
+            Color[] pixels = new Color[k_cellSize * k_cellSize];
             for(int i = 0; i < pixels.Length; ++i)
             {
                 pixels[i] = new Color(1.0f, 0.0f, 0.0f, 1f);

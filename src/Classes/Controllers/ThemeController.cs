@@ -16,7 +16,7 @@ namespace TelmeLor
 		//== Properties
 
 		public ThemeController(LocalDirector localDirector, ThemeView mainView, ThemeData themeData) : 
-			base(localDirector, mainView, "MainMenu")
+			base(localDirector, mainView, SceneIdentifiers.k_mainMenu)
 		{
 			m_themeView = mainView;
 			m_themeData = themeData;
@@ -75,11 +75,11 @@ namespace TelmeLor
 				if(progress.m_playTime >= 3600)
 				{
 					// over a hour
-					time = TextUtils.GetTimeString(new System.TimeSpan((long)progress.m_playTime * 10000000));
+					time = TextUtils.GetTimeString(new System.TimeSpan((long)progress.m_playTime * System.TimeSpan.TicksPerSecond));
 				}
 				else
 				{
-					time = TextUtils.GetTimeString(new System.TimeSpan((long)progress.m_playTime * 10000000), "{1:00}:{0:00}");
+					time = TextUtils.GetTimeString(new System.TimeSpan((long)progress.m_playTime * System.TimeSpan.TicksPerSecond), "{1:00}:{0:00}");
 				}
 					
 				buttonView.m_time.text = string.Format(m_localisationService.GetGameText("ThemeButtonPuzzleTime"), time);

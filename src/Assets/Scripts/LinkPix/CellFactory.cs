@@ -35,7 +35,7 @@ namespace LinkPix
 
         public void PreloadCells(GameObject prefab)
         {
-            List<GameObject> success = new List<GameObject>();
+            List<GameObject> spawnedCells = new List<GameObject>();
             var size = 15 * 15 * 10 * 2;
 
             for (int i = 0; i < size; ++i)
@@ -43,12 +43,12 @@ namespace LinkPix
                 var cell = m_poolService.Spawn(prefab, Vector3.zero, Quaternion.identity);
                 var cellView = cell.GetComponentInChildren<CellView>();
 
-                var controller = new CellController((LocalDirector)m_ownerDirector, cellView);
+                var controller = new CellController(m_ownerDirector, cellView);
                 m_poolService.m_cellControllerMap[cell.name] = controller;
-                success.Add(cell);
+                spawnedCells.Add(cell);
             }
 
-            foreach(var cell in success)
+            foreach(var cell in spawnedCells)
             {
                 m_poolService.Despawn(cell);
             }

@@ -27,7 +27,7 @@ namespace TelmeLor
     {
       m_stickerView = stickerView;
       
-      m_stickerView.OnStickerTapped += m_stickerView =>
+      m_stickerView.OnStickerTapped += view =>
       {
         if (!m_firstClick)
         {
@@ -49,17 +49,17 @@ namespace TelmeLor
         }
       };
       
-      m_stickerView.OnStartMoving += m_stickerView =>
+      m_stickerView.OnStartMoving += view =>
       {
         OnStartMoving.SafeInvoke(this);
       };
       
-      m_stickerView.OnMoving += m_stickerView =>
+      m_stickerView.OnMoving += view =>
       {
         OnMoving.SafeInvoke(this);
       };
       
-      m_stickerView.OnEndMoving += m_stickerView =>
+      m_stickerView.OnEndMoving += view =>
       {
         OnEndMoving.SafeInvoke(this);
       };

@@ -14,8 +14,8 @@ namespace TelmeLor
 
     public StickerController CreateSticker(string imageName)
     {
-      var genericItem = ResourceUtils.LoadAndInstantiateGameObject(k_stickerPrefab);
-      var stickerView = genericItem.GetComponentInChildren<StickerView>();
+      var stickerObject = ResourceUtils.LoadAndInstantiateGameObject(k_stickerPrefab);
+      var stickerView = stickerObject.GetComponentInChildren<StickerView>();
 
       var stickerController = new StickerController(m_ownerDirector, stickerView);
       stickerController.Initialise(imageName);

@@ -49,9 +49,9 @@ namespace TelmeLor
       }
     }
 
-    public void Initialise(string imageName)
+    public void Initialise(string imagePath)
     {
-      m_image.sprite = Resources.Load<Sprite>(imageName);
+      m_image.sprite = Resources.Load<Sprite>(imagePath);
       m_icon.sprite = m_image.sprite;
       m_shadowImage.sprite = m_image.sprite;
       

@@ -122,8 +122,8 @@ namespace FrameworkOverlay
                 }
             }
 
-            string nickname = m_localisationService.GetFrameworkText("TrophiesAmount");
-            m_score.SafeText(string.Format(nickname, scoreToShow));
+            string scoreFormat = m_localisationService.GetFrameworkText("TrophiesAmount");
+            m_score.SafeText(string.Format(scoreFormat, scoreToShow));
         }
     }
 }

@@ -109,21 +109,21 @@ namespace TelmeLor
 
     private void InitialiseIAPs()
     {
-      var productIDs = m_iapService.GetProducts();
-      foreach (var id in productIDs)
+      var products = m_iapService.GetProducts();
+      foreach (var product in products)
       {
-        var data = ResourceUtils.LoadAndInstantiateGameObject(k_iapViewFolder + id.m_id, id.m_id);
-        if (data == null)
+        var iapObject = ResourceUtils.LoadAndInstantiateGameObject(k_iapViewFolder + product.m_id, product.m_id);
+        if (iapObject == null)
         {
-          data = ResourceUtils.LoadAndInstantiateGameObject(k_iapViewFolder + k_defaultIAPView, id.m_id);  
+          iapObject = ResourceUtils.LoadAndInstantiateGameObject(k_iapViewFolder + k_defaultIAPView, product.m_id);  
         }
 
-        var iapView = data.GetComponent<IAPView>();
-        iapView.m_name.SafeText(id.m_localisedTitle);
-        iapView.m_description.SafeText(id.m_localisedDescription);
-        iapView.m_cost.SafeText(id.m_localisedPriceString);
+        var iapView = iapObject.GetComponent<IAPView>();
+        iapView.m_name.SafeText(product.m_localisedTitle);
+        iapView.m_description.SafeText(product.m_localisedDescription);
+        iapView.m_cost.SafeText(product.m_localisedPriceString);
         
-        m_iaps.Add(iapView, id);
+        m_iaps.Add(iapView, product);
         m_shopView.AddIAP(iapView);
       }
     }

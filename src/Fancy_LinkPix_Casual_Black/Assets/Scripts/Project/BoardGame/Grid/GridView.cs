@@ -54,7 +54,7 @@ namespace LinkPix {
             m_cellSize = cellSize;
             m_boardMask.sizeDelta = new Vector2(m_width * cellSize.x, m_height * cellSize.x);
             m_boardPosition.localPosition = m_gridOffset;
-            Vector2 halfCell = new Vector2(m_width * cellSize.x / 2f, m_height * cellSize.y / 2f);
+            Vector2 halfBoardSize = new Vector2(m_width * cellSize.x / 2f, m_height * cellSize.y / 2f);
             int index = 0;
             for(int y = 0; y < m_height; y++)
             {
@@ -67,7 +67,7 @@ namespace LinkPix {
                     cell.m_cellView.m_cellScale = cell.m_cellView.transform.localScale;
                     cell.m_cellView.transform.localPosition = pos;
                     cell.m_cellView.m_parentTransform = transform;
-                    cell.m_cellView.m_visibleBoardSize = halfCell;
+                    cell.m_cellView.m_visibleBoardSize = halfBoardSize;
                 }
             }
             m_boardPosition.localPosition = m_drawableGrid.GetOffset();
