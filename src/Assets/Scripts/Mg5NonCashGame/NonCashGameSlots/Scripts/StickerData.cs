@@ -48,9 +48,9 @@ namespace TelmeLor
       
       string stickerIndex = m_name.Replace(k_StickerPrefix + m_themeName + "_", string.Empty);
 
-      int tempReference;
-      if (Int32.TryParse(stickerIndex, out tempReference))
-        m_index = tempReference;
+      int index;
+      if (Int32.TryParse(stickerIndex, out index))
+        m_index = index;
       
       m_levelId = m_name.Replace(k_StickerPrefix, k_PuzzlePrefix);
     }
