@@ -147,8 +147,8 @@ namespace FrameworkOverlay
 
                     if (result.FunctionResult != null)
                     {
-                        string jsonSerializeObject = PlayFabSimpleJson.SerializeObject (result.FunctionResult);
-                        responseResult = jsonSerializeObject.Deserialize().AsDictionary();
+                        string functionResultJson = PlayFabSimpleJson.SerializeObject (result.FunctionResult);
+                        responseResult = functionResultJson.Deserialize().AsDictionary();
                     }
 
                     cloudScriptData.m_callback.SafeInvoke(responseResult);

@@ -97,8 +97,7 @@ namespace FrameworkOverlay
     /// </summary>
     public List<InventoryItem> GetItems()
     {
-      List<InventoryItem> items = m_items.Values.ToList();
-      return items;
+      return m_items.Values.ToList();
     }
 
     public List<InventoryItem> GetItemsWithTag(string tag)

@@ -24,14 +24,14 @@ namespace TelmeLor
 
 		public List<StickerData> m_stickerData = new List<StickerData>();
 
-		public static int GetThemeIndex(string ID)
+		public static int GetThemeIndex(string themeID)
 		{
 			// Remove 'Theme_' from name to convert to int.
-			return ID.Substring(k_Prefix.Length).AsInt();
+			return themeID.Substring(k_Prefix.Length).AsInt();
 		}
-		public static string GetThemeID(int Index)
+		public static string GetThemeID(int themeIndex)
 		{
-			return string.Format(k_NameFormat, Index);
+			return string.Format(k_NameFormat, themeIndex);
 		}
 
 		public void AddSticker(string name, Vector2 position)

@@ -26,8 +26,7 @@ namespace TelmeLor
 
 		public Controller CreateTheme(ThemeView themeView, ThemeData themeData)
 		{
-			ThemeController controller = new ThemeController(m_ownerDirector, themeView, themeData);
-			return controller;
+			return new ThemeController(m_ownerDirector, themeView, themeData);
 		}
 
 		private ThemeDataLoader m_themeDataLoader;

@@ -34,9 +34,9 @@ namespace CoreFramework
 			{
 				m_updateBank = false;
 				JsonDictionary bank = new JsonDictionary();
-				foreach (var balance in m_balances)
+				foreach (var entry in m_balances)
 				{
-					bank.Add(balance.Key, balance.Value.m_current);
+					bank.Add(entry.Key, entry.Value.m_current);
 				}
 				m_serverDataService.UpdateUserData(k_keyBank, bank);
 			}

@@ -161,13 +161,13 @@ namespace UnityEngine
 				siblings.Insert(System.Math.Clamp(index, 0, siblings.Count), this);
 				return;
 			}
-			LinkedListNode<GameObject> own = m_gameObject.m_rootNode;
-			if (own == null)
+			LinkedListNode<GameObject> rootNode = m_gameObject.m_rootNode;
+			if (rootNode == null)
 			{
 				return;
 			}
 			LinkedList<GameObject> roots = Engine.s_roots;
-			roots.Remove(own);
+			roots.Remove(rootNode);
 			LinkedListNode<GameObject> before = roots.First;
 			for (int i = 0; i < index && before != null; i++)
 			{
@@ -175,11 +175,11 @@ namespace UnityEngine
 			}
 			if (before == null)
 			{
-				roots.AddLast(own);
+				roots.AddLast(rootNode);
 			}
 			else
 			{
-				roots.AddBefore(before, own);
+				roots.AddBefore(before, rootNode);
 			}
 		}
 

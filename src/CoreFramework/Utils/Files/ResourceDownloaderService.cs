@@ -471,23 +471,23 @@ namespace CoreFramework
             }
         }
 
-        public void AddManifestListener(string manifestID, Action newDelegate)
+        public void AddManifestListener(string manifestID, Action listener)
         {
             if (m_manifestChangeDelegates.ContainsKey(manifestID) && m_manifestChangeDelegates[manifestID] != null)
             {
-                m_manifestChangeDelegates[manifestID] += newDelegate;
+                m_manifestChangeDelegates[manifestID] += listener;
             }
             else
             {
-                m_manifestChangeDelegates[manifestID] = newDelegate;
+                m_manifestChangeDelegates[manifestID] = listener;
             }
         }
 
-        public void RemoveManifestListener(string manifestID, Action newDelegate)
+        public void RemoveManifestListener(string manifestID, Action listener)
         {
             if (m_manifestChangeDelegates.ContainsKey(manifestID) && m_manifestChangeDelegates[manifestID] != null)
             {
-                m_manifestChangeDelegates[manifestID] -= newDelegate;
+                m_manifestChangeDelegates[manifestID] -= listener;
             }
         }
 

@@ -97,10 +97,10 @@ namespace FrameworkOverlay
             //Update to remove expired timers
             foreach (KeyValuePair<string, List<NotificationData>> pair in m_notifications)
             {
-                List<NotificationData> datas = new List<NotificationData>(pair.Value);
+                List<NotificationData> notifications = new List<NotificationData>(pair.Value);
 
                 //Remove unnecessary data 
-                foreach (NotificationData notificationData in datas)
+                foreach (NotificationData notificationData in notifications)
                 {
                     if (notificationData.m_fireDate <= DateTime.Now)
                     {
@@ -199,11 +199,10 @@ namespace FrameworkOverlay
         private void CreateNotification(NotificationType type, TimeSpan delay,
             string title, string message, Color colour, NotificationIcon icon)
         {
-            int id = 0;
             DateTime fireDate = DateTime.Now + delay;
             string typeString = type.ToString();
 
-            id = NotificationManager.SendWithAppIcon(delay, title, message, colour, icon);
+            int id = NotificationManager.SendWithAppIcon(delay, title, message, colour, icon);
 
             SaveNotification(typeString, id, fireDate);
         }

@@ -229,8 +229,7 @@ namespace FrameworkOverlay
         {
             RetrievePlayerGlobalData((dictionary) =>
             {
-                var dictionaryForKey = JsonWrapper.AsDictionary(dictionary.GetValueOrDefault(key, new JsonDictionary()));
-                callback.SafeInvoke(dictionaryForKey);
+                callback.SafeInvoke(JsonWrapper.AsDictionary(dictionary.GetValueOrDefault(key, new JsonDictionary())));
             }, callbackError);
         }
 
@@ -320,7 +319,7 @@ namespace FrameworkOverlay
                     {
                         Action = "Read",
                         Effect = PlayFab.EntityModels.EffectType.Allow,
-                        Resource = $"pfrn:data--master_player_account!{m_loginService.m_playFabID}/Profile/Files/GlobalData.json",
+                        Resource = $"pfrn:data--master_player_account!{m_loginService.m_playFabID}/Profile/Files/{k_globalFileName}",
                         Condition = null,
                         Principal = "*"
                     }
@@ -336,7 +335,7 @@ namespace FrameworkOverlay
         }
 
 
-        public void RequestClashingAccountsData(Action<AccountClashData, AccountClashData> callback, Action callBackError)
+        public void RequestClashingAccountsData(Action<AccountClashData, AccountClashData> callback, Action callbackError)
         {
             RetrieveGlobalDataForUser(m_loginService.m_playFabID, (dictionary) =>
             {
@@ -364,7 +363,7 @@ namespace FrameworkOverlay
                 });
             }, () =>
             {
-                callBackError.SafeInvoke();
+                callbackError.SafeInvoke();
             });
         }
 
@@ -442,7 +441,7 @@ namespace FrameworkOverlay
             downloader.DownloadData(callback, callbackError);
         }
 
-        private void RetrieveDataForTitle(string playerID, Action<Dictionary<string, object>> callback, Action callbackError = null)
+        private void RetrieveDataForTitle(string key, Action<Dictionary<string, object>> callback, Action callbackError = null)
         {
             var request = new GetTitleDataRequest();
             var dictionary = new Dictionary<string, object>();
