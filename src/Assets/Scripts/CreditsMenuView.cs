@@ -48,21 +48,21 @@ namespace LinkPix
 
         public void UpdateIAPText()
         {
-            LocalisationService locSer = GlobalDirector.Service<LocalisationService>();
+            LocalisationService localisationService = GlobalDirector.Service<LocalisationService>();
             List<IAPProductData> products = GlobalDirector.Service<IAPService>().GetProducts();
 
             if (products != null && products.Count > 0)
             {
-                m_creditPurchaseText[0].text = string.Format(locSer.GetGameText("BuyCreditsButton"), "100", products[0].m_localisedPriceString);
-                m_creditPurchaseText[1].text = string.Format(locSer.GetGameText("BuyCreditsButton"), "500", products[1].m_localisedPriceString);
-                m_creditPurchaseText[2].text = string.Format(locSer.GetGameText("BuyCreditsButton"), "2000", products[2].m_localisedPriceString);
+                m_creditPurchaseText[0].text = string.Format(localisationService.GetGameText("BuyCreditsButton"), "100", products[0].m_localisedPriceString);
+                m_creditPurchaseText[1].text = string.Format(localisationService.GetGameText("BuyCreditsButton"), "500", products[1].m_localisedPriceString);
+                m_creditPurchaseText[2].text = string.Format(localisationService.GetGameText("BuyCreditsButton"), "2000", products[2].m_localisedPriceString);
             }
         }
 
         public void UpdateBankText(int currencyBalance)
         {
-            LocalisationService locSer = GlobalDirector.Service<LocalisationService>();
-            m_creditsInfoText.text = string.Format(locSer.GetGameText("NumCreditsDisplay"), currencyBalance);
+            LocalisationService localisationService = GlobalDirector.Service<LocalisationService>();
+            m_creditsInfoText.text = string.Format(localisationService.GetGameText("NumCreditsDisplay"), currencyBalance);
         }
     }
 }

@@ -50,11 +50,11 @@ namespace LinkPix
             Texture2D gridTexture = new Texture2D(1024, 1024);
             gridTexture.SetPixels(transparent);
 
-           	int width = (int)m_gridOffset.x/cellSize;
-			int height = (int)m_gridOffset.y/cellSize;
+           	int offsetX = (int)m_gridOffset.x/cellSize;
+			int offsetY = (int)m_gridOffset.y/cellSize;
 
 			Debug.Log("GridOffset: " + m_gridOffset.x + ":" + m_gridOffset.y);
-			Debug.Log("offset: " + width + ":" + height);
+			Debug.Log("offset: " + offsetX + ":" + offsetY);
             for(int i = 0; i < m_height; ++i)
             {
                 for(int j = 0; j < m_width; ++j)

@@ -105,7 +105,7 @@ namespace TelmeLor
 					int progressNum = progress.CountCompletedCells();
 					int totalNum = puzzle.m_width * puzzle.m_height;
 					
-					buttonView.SetProgress((float)progressNum / (float)totalNum);
+					buttonView.SetProgress((float)progressNum / totalNum);
 				}
 
                 bool unlocked = true;

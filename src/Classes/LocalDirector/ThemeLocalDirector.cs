@@ -30,16 +30,14 @@ namespace TelmeLor
 
 		protected override void StartInitialisedState()
 		{
-			Controller theme = null;
-
 			if (s_themeData != null)
 			{
 				// Theme can be overridden by setting ThemeLocalDirector.s_themeData
-				theme = m_themeFactory.CreateTheme(m_themeView, s_themeData);
+				m_themeFactory.CreateTheme(m_themeView, s_themeData);
 			}
 			else
 			{
-				theme = m_themeFactory.CreateTheme(m_themeView, m_defaultTheme);
+				m_themeFactory.CreateTheme(m_themeView, m_defaultTheme);
 			}
 		}
 	}

@@ -126,8 +126,8 @@ public class PinchScrollRect : ScrollRect
 	{
         base.OnScroll(eventData);
 
-		Vector3 da = Vector3.one * (eventData.scrollDelta.y * zoomSpeed);
-		Vector3 desiredScale = content.transform.localScale + da;
+		Vector3 scaleDelta = Vector3.one * (eventData.scrollDelta.y * zoomSpeed);
+		Vector3 desiredScale = content.transform.localScale + scaleDelta;
 
 		desiredScale = ClampDesiredScale(desiredScale);
 

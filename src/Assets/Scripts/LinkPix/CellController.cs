@@ -146,13 +146,13 @@ namespace LinkPix
 			m_cellView.SetDeselected();
 		}
 
-        public void SetCompleted(bool animate = true, Action OnComplete = null)
+        public void SetCompleted(bool animate = true, Action onComplete = null)
 		{
             m_completeAnimation = true;
 			m_cellView.SetCompleted(animate, ()=>
 			{
 				m_completeAnimation = false;
-                OnComplete.SafeInvoke();
+                onComplete.SafeInvoke();
             });
 
 			m_complete = true;

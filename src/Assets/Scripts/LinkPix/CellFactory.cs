@@ -36,9 +36,9 @@ namespace LinkPix
         public void PreloadCells(GameObject prefab)
         {
             List<GameObject> spawnedCells = new List<GameObject>();
-            var size = 15 * 15 * 10 * 2;
+            var cellCount = 15 * 15 * 10 * 2;
 
-            for (int i = 0; i < size; ++i)
+            for (int i = 0; i < cellCount; ++i)
             {
                 var cell = m_poolService.Spawn(prefab, Vector3.zero, Quaternion.identity);
                 var cellView = cell.GetComponentInChildren<CellView>();

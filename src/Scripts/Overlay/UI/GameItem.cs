@@ -139,8 +139,8 @@ namespace FrameworkOverlay
             if (gameData != null)
             {
                 Initialise(gameData);
-                var score = m_localisationService.GetFrameworkText("TrophiesAmount");
-                m_score.SafeText(string.Format(score, m_gameDetail.m_score));
+                var scoreFormat = m_localisationService.GetFrameworkText("TrophiesAmount");
+                m_score.SafeText(string.Format(scoreFormat, m_gameDetail.m_score));
             }
         }
 

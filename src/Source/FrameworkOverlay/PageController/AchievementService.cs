@@ -59,14 +59,12 @@ namespace FrameworkOverlay
         public AchievementModel GetAchievement(int index, string gameID = "")
         {
             string requestedGameID = string.IsNullOrEmpty(gameID) ? m_loginService.m_gameID : gameID;
-            AchievementModel achievementModel = m_achievementModels.Find((item) => { return item.m_achievementData.m_index == index && item.m_achievementData.m_gameID == requestedGameID; });
-            return achievementModel;
+            return m_achievementModels.Find((item) => { return item.m_achievementData.m_index == index && item.m_achievementData.m_gameID == requestedGameID; });
         }
 
         public List<AchievementModel> GetAchievementsWithValue(string eventID, string value)
         {
-            List<AchievementModel> achievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID && item.m_achievementData.m_valueString == value; });
-            return achievements;
+            return m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID && item.m_achievementData.m_valueString == value; });
         }
 
         public List<AchievementModel> GetAchievements()
@@ -77,15 +75,13 @@ namespace FrameworkOverlay
         public List<AchievementModel> GetUnlockedAchievements(string gameID = "")
         {
             string requestedGameID = string.IsNullOrEmpty(gameID) ? m_loginService.m_gameID : gameID;
-            List<AchievementModel> achievements = m_achievementModels.FindAll((item) => { return item.m_unlocked && item.m_achievementData.m_gameID == requestedGameID; });
-            return achievements;
+            return m_achievementModels.FindAll((item) => { return item.m_unlocked && item.m_achievementData.m_gameID == requestedGameID; });
         }
 
         public List<AchievementModel> GetAchievementsForGame(string gameID = "")
         {
             string requestedGameID = string.IsNullOrEmpty(gameID) ? m_loginService.m_gameID : gameID;
-            List<AchievementModel> achievements = m_achievementModels.FindAll((item) => { return item.m_achievementData.m_gameID == requestedGameID; });
-            return achievements;
+            return m_achievementModels.FindAll((item) => { return item.m_achievementData.m_gameID == requestedGameID; });
         }
 
         public int GetAchievementProgress(int index, string gameID = "")
@@ -123,26 +119,26 @@ namespace FrameworkOverlay
 
         public void LogEvent(string eventID, int repetitions = 1)
         {
-            List<AchievementModel> completedAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID; });
-            AddProgress(completedAchievements, repetitions);
+            List<AchievementModel> matchingAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID; });
+            AddProgress(matchingAchievements, repetitions);
         }
 
         public void LogEventWithProgress(string eventID, int repetitions)
         {
-            List<AchievementModel> completedAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID; });
-            SetProgress(completedAchievements, repetitions);
+            List<AchievementModel> matchingAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID; });
+            SetProgress(matchingAchievements, repetitions);
         }
 
         public void LogEventWithValue(string eventID, int value, int repetitions = 1)
         {
-            List<AchievementModel> completedAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID && item.m_achievementData.m_valueInt <= value; });
-            AddProgress(completedAchievements, repetitions);
+            List<AchievementModel> matchingAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID && item.m_achievementData.m_valueInt <= value; });
+            AddProgress(matchingAchievements, repetitions);
         }
 
         public void LogEventWithValue(string eventID, string value, int repetitions = 1)
         {
-            List<AchievementModel> completedAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID && item.m_achievementData.m_valueString == value; });
-            AddProgress(completedAchievements, repetitions);
+            List<AchievementModel> matchingAchievements = m_achievementModels.FindAll((item) => {return item.m_achievementData.m_gameID == m_loginService.m_gameID && !item.m_unlocked && item.m_achievementData.m_event == eventID && item.m_achievementData.m_valueString == value; });
+            AddProgress(matchingAchievements, repetitions);
         }
 
         public void RefreshAchievements(Action callback)
@@ -158,11 +154,11 @@ namespace FrameworkOverlay
                         SetAchievementRepetition(index, repetitions);
                     }
 
-                    foreach (GameDetailData gameData in profileData.m_gamesDetail)
+                    foreach (GameDetailData gameDetail in profileData.m_gamesDetail)
                     {
-                        foreach (int index in gameData.m_achievementsUnlocked)
+                        foreach (int index in gameDetail.m_achievementsUnlocked)
                         {
-                            SetAchievementUnlocked(index, gameData.m_gameID);
+                            SetAchievementUnlocked(index, gameDetail.m_gameID);
                         }
                     }
 

@@ -20,7 +20,7 @@ namespace FrameworkOverlay
             m_achievementsPageView.OnAchievementPressed += OnAchievementSelected;
             m_achievementsPageView.OnPointsConverted += OnAchievementPointsConverted;
             m_achievementService = GlobalDirector.Service<AchievementService>();
-            m_achievementService.OnAchievementsChanged += OnAchievementsUpdated;
+            m_achievementService.OnAchievementsChanged += OnAchievementsChanged;
             m_bankService = GlobalDirector.Service<BankService>();
             m_globalBankService = GlobalDirector.Service<GlobalBankService>();
         }
@@ -152,7 +152,7 @@ namespace FrameworkOverlay
             m_achievementsPageView.RefreshCurrency(balance.m_current);
         }
 
-        private void OnAchievementsUpdated(List<AchievementModel> achievementModel)
+        private void OnAchievementsChanged(List<AchievementModel> achievements)
         {
             m_refreshRequest = true;
         }

@@ -83,12 +83,12 @@ namespace FrameworkOverlay
             {
                 m_currencyPanel.RefreshRate((bool success) =>
                 {
-                    UpdateCurrency(success, currentAmount, 1.0f, callback);
+                    UpdateCurrency(success, currentAmount, k_tweenDuration, callback);
                 });
             }
             else
             {
-                UpdateCurrency(m_conversionEnabled, currentAmount, 1.0f, callback);
+                UpdateCurrency(m_conversionEnabled, currentAmount, k_tweenDuration, callback);
             }
         }
 

@@ -260,7 +260,7 @@ namespace LinkPix
                         m_puzzleView.m_tutorialHolder.SafeSetActive(false);
                         m_gameProgressService.SetTutorialCompleted();
                         m_puzzleView.m_puzzleTimer.StartTimer();
-                        if (m_fsm.GetCurrentState() != (byte)ControllerFSM.State.Idling)
+                        if (m_fsm.GetCurrentState() != (int)ControllerFSM.State.Idling)
                         {
                             m_fsm.ExecuteAction(ControllerFSM.Action.Idle);
                         }
@@ -425,7 +425,7 @@ namespace LinkPix
                 var popup = m_popupService.QueuePopup(PopupIdentifiers.k_popupGameQuestion) as PopupYesNoView;
 
                 popup.SetHeaderText(m_localisationService.GetGameText("GoToCreditsStoreHeader"));
-                popup.SetBodyText(m_localisationService.GetGameText("GoToCreditsStoreBody"), new object[] { m_bankService.GetBalance("credits") });
+                popup.SetBodyText(m_localisationService.GetGameText("GoToCreditsStoreBody"), m_bankService.GetBalance("credits"));
 
                 popup.OnPopupDecided += (bool confirmed) => {
                     if (confirmed)
@@ -577,7 +577,7 @@ namespace LinkPix
 
         private void OnZoomChange(float zoomLevel)
         {
-            if (m_fsm.GetCurrentState() != (byte)ControllerFSM.State.Idling)
+            if (m_fsm.GetCurrentState() != (int)ControllerFSM.State.Idling)
             {
                 return;
             }
@@ -589,7 +589,7 @@ namespace LinkPix
 
                 int cells = m_progressData.CountCompletedCells();
                 int maxCells = m_puzzleData.m_width * m_puzzleData.m_height;
-                float percentCompleted = ((float)cells / (float)maxCells);
+                float percentCompleted = (float)cells / maxCells;
                 if (percentCompleted > 0.9f)
                 {
                     m_gridController.HighlightUnusedCells(true);
@@ -599,9 +599,9 @@ namespace LinkPix
             {
                 m_gridController.HighlightUnusedCells(false);
 
-                float b = 1f;
-                float m = 150f / m_gridController.m_gridView.m_cellSize.x;
-                float finalScale = b + m * zoomLevel;
+                float baseScale = 1f;
+                float scalePerZoom = 150f / m_gridController.m_gridView.m_cellSize.x;
+                float finalScale = baseScale + scalePerZoom * zoomLevel;
                 Vector2 finalScaleV = new Vector2(finalScale, finalScale);
 
                 var originalPosition = m_puzzleView.m_puzzleScrollRect.content.transform.localPosition / m_puzzleView.m_puzzleScrollRect.content.transform.localScale.x;

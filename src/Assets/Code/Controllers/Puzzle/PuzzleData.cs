@@ -25,14 +25,14 @@ namespace LinkPix
         public string m_reference = string.Empty;
         public string m_themeName { get; private set; }
 
-        public static int GetPuzzleIndex(string ID)
+        public static int GetPuzzleIndex(string puzzleID)
         {
-            return JsonWrapper.AsInt(ID.Substring(k_Prefix.Length));
+            return JsonWrapper.AsInt(puzzleID.Substring(k_Prefix.Length));
         }
 
-        public static string GetPuzzleID(int Index)
+        public static string GetPuzzleID(int puzzleIndex)
         {
-            return string.Format(k_NameFormat, Index);
+            return string.Format(k_NameFormat, puzzleIndex);
         }
 
         public object Serialize()

@@ -392,7 +392,7 @@ namespace LinkPix
 
                 //Is the link complete
                 bool linkComplete = m_firstSelectedCell.m_cellData.m_numLinks == m_selectedCells.Count;
-                int numLinks = 0;//Check that the chain holds no completed cell and no more than two numbered cells
+                int numberedCells = 0;//Check that the chain holds no completed cell and no more than two numbered cells
                 foreach(var selectedCell in m_selectedCells)
                 {
                     if(selectedCell.m_complete == true)
@@ -401,8 +401,8 @@ namespace LinkPix
                     }
                     if(selectedCell.m_cellData.m_numLinks != 0)
                     {
-                        numLinks++;
-                        if(numLinks > 2)
+                        numberedCells++;
+                        if(numberedCells > 2)
                         {
                             linkComplete = false;
                         }

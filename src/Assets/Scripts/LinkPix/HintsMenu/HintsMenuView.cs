@@ -28,12 +28,12 @@ namespace LinkPix
 
         public void UpdateText()
         {
-            var service = GlobalDirector.Service<FrameworkOverlay.LocalisationService>();
+            var localisationService = GlobalDirector.Service<FrameworkOverlay.LocalisationService>();
             var bankService = GlobalDirector.Service<BankService>();
-            m_hintsInfoText.text = string.Format(service.GetGameText("NumHintsDisplay"), bankService.GetBalance(PowerupType.Hint.ToString()), bankService.GetBalance("credits"));
+            m_hintsInfoText.text = string.Format(localisationService.GetGameText("NumHintsDisplay"), bankService.GetBalance(PowerupType.Hint.ToString()), bankService.GetBalance("credits"));
 
-            m_hintPurchaseText[0].text = string.Format(service.GetGameText("BuyHintsButton"), "10", "15");
-            m_hintPurchaseText[1].text = string.Format(service.GetGameText("BuyHintsButton"), "100", "100");
+            m_hintPurchaseText[0].text = string.Format(localisationService.GetGameText("BuyHintsButton"), "10", "15");
+            m_hintPurchaseText[1].text = string.Format(localisationService.GetGameText("BuyHintsButton"), "100", "100");
         }
     }
 }

@@ -138,16 +138,16 @@ namespace TelmeLor
                 GlobalDirector.Service<AdService>().ShowBanner();
             }
 
-            List<ThemeData> allThemeButtons = m_themeDataLoader.GetAllItems();
+            List<ThemeData> allThemes = m_themeDataLoader.GetAllItems();
             int numCompleteLevels = m_gameProgressService.CountPuzzleComplete();
 
             // Create the theme buttons
-            for (int themeIndex = 0; themeIndex < allThemeButtons.Count; themeIndex++)
+            for (int themeIndex = 0; themeIndex < allThemes.Count; themeIndex++)
             {
                 //Loop through every theme button and slot it in the correct position based on the theme Index
-                for (int i = 0; i < allThemeButtons.Count; i++)
+                for (int i = 0; i < allThemes.Count; i++)
                 {
-                    ThemeData thisTheme = allThemeButtons[i];
+                    ThemeData thisTheme = allThemes[i];
 
                     if (thisTheme.m_themeIndex == themeIndex)
                     {

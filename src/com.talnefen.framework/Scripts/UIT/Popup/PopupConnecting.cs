@@ -14,7 +14,7 @@ namespace FrameworkOverlay
         [SerializeField]
         private TextMeshProUGUI m_playfabID = null;
 
-        private const float k_timer = 0.5f;
+        private const float k_dotInterval = 0.5f;
 
         private LoginService m_loginService;
 
@@ -44,7 +44,7 @@ namespace FrameworkOverlay
 
                 m_timer += Time.deltaTime;
 
-                if (m_timer >= k_timer)
+                if (m_timer >= k_dotInterval)
                 {
                     m_timer = 0.0f;
                     m_dots = (m_dots + 1) % k_dottedStrings.Length;

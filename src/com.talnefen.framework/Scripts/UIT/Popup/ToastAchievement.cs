@@ -17,7 +17,7 @@ namespace FrameworkOverlay
         private const string k_animationPresent = "Present";
         private const string k_animationDismiss = "Dismiss";
 
-        private float k_displayedTime = 2.0f;
+        private const float k_displayedTime = 2.0f;
         private const string k_pointsTextFormat = "+{0} AP";
 
         protected override void InitialiseInternal()

@@ -40,9 +40,9 @@ namespace FrameworkOverlay
 
             foreach (GameDetailData gameDetailData in gamesDetail)
             {
-                GameObject gameGameObject = Instantiate(m_gameItemPrefab, m_gamesHolder);
-                gameGameObject.name = gameDetailData.m_gameID;
-                GameItem gameItem = gameGameObject.GetComponent<GameItem>();
+                GameObject gameItemObject = Instantiate(m_gameItemPrefab, m_gamesHolder);
+                gameItemObject.name = gameDetailData.m_gameID;
+                GameItem gameItem = gameItemObject.GetComponent<GameItem>();
                 gameItem.Initialise(gameDetailData);
                 gameItem.OnSelected += OnGamePressed;
                 m_gameItems.Add(gameItem);

@@ -160,8 +160,8 @@ namespace FrameworkOverlay
 								{
 									foundMatch = true;
 									bool pending = cachedProfile.m_tags.Contains("pending");
-									bool request = cachedProfile.m_tags.Contains("request");
-									if (pending || request || (cachedProfile.m_lastRetrieved + m_friendCachingPeriod <= DateTime.Now))
+									bool isRequest = cachedProfile.m_tags.Contains("request");
+									if (pending || isRequest || (cachedProfile.m_lastRetrieved + m_friendCachingPeriod <= DateTime.Now))
 									{
 										cachedProfiles.Remove(cachedProfile);
 									}

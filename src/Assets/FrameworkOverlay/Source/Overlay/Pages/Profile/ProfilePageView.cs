@@ -104,8 +104,7 @@ namespace FrameworkOverlay
             CoreFramework.GlobalDirector.Service<AudioService>().PlaySFX(AudioIdentifiers.k_buttonPressed);
 
             // Toggle Picture Panel
-            bool enabled = m_profilePicturesPanel.activeSelf;
-            SetPicturePanelVisible(!enabled);
+            SetPicturePanelVisible(!m_profilePicturesPanel.activeSelf);
         }
 
         public void OnNameChanged(string newName) {

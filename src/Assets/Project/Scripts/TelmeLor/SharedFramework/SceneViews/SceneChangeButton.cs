@@ -21,14 +21,14 @@ namespace TelmeLor {
                 m_sceneName = m_sceneEnum.ToString();
             }
 
-            SceneService scene = GlobalDirector.Service<SceneService>();
+            SceneService sceneService = GlobalDirector.Service<SceneService>();
             if (m_unloadScene)
             {
-                scene.UnloadScene(scene.GetActiveScene());
+                sceneService.UnloadScene(sceneService.GetActiveScene());
             }
             else
             {
-                scene.SwitchToScene(m_sceneName);
+                sceneService.SwitchToScene(m_sceneName);
             }
         }
     }

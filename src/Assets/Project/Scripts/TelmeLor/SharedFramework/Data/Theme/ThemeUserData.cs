@@ -17,13 +17,11 @@ namespace TelmeLor
 		{
 			m_themeName = themeName;
 			
-			Dictionary<string, object> json = new Dictionary<string, object>();
 			var fileName = string.Format(k_filePathFormat, m_themeName);
 
 			if (FileSystem.DoesFileExist(fileName, FileSystem.Location.Cache))
 			{
-				json = JsonWrapper.ParseJsonFile(fileName, FileSystem.Location.Cache);
-				Deserialize(json);
+				Deserialize(JsonWrapper.ParseJsonFile(fileName, FileSystem.Location.Cache));
 			}
 		}
 

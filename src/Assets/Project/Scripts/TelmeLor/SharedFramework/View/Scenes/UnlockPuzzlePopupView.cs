@@ -61,7 +61,7 @@ namespace TelmeLor
 			GlobalDirector.Service<AudioService>().PlaySFX(AudioIdentifiers.k_buttonPressed);
 
 			BankService bank = GlobalDirector.Service<BankService>();
-			PopupService popup = GlobalDirector.Service<PopupService>();
+			PopupService popupService = GlobalDirector.Service<PopupService>();
 			LocalisationService loc = GlobalDirector.Service<LocalisationService>();
 
 			if (bank.CanAfford("credits", k_puzzleCost))
@@ -78,7 +78,7 @@ namespace TelmeLor
 			}
 			else
 			{
-				PopupYesNoView popupView = popup.QueuePopup(PopupIdentifiers.k_popupGameQuestion, true) as PopupYesNoView;
+				PopupYesNoView popupView = popupService.QueuePopup(PopupIdentifiers.k_popupGameQuestion, true) as PopupYesNoView;
 				popupView.SetHeaderText(loc.GetGameText("GoToCreditsStoreHeader"));
 				popupView.SetBodyText(loc.GetGameText("GoToCreditsStoreBody"), bank.GetBalance("credits"));
 				popupView.OnPopupDecided += (confirmed) =>
@@ -95,9 +95,9 @@ namespace TelmeLor
 		
 		private void ShowConfirmPopup(int cost, Action callbackConfirmed, Action callbackCancelled = null)
 		{
-			PopupService popup = GlobalDirector.Service<PopupService>();
+			PopupService popupService = GlobalDirector.Service<PopupService>();
 			LocalisationService loc = GlobalDirector.Service<LocalisationService>();
-			PopupYesNoView popupView = popup.QueuePopup(PopupIdentifiers.k_popupGameQuestion, true) as PopupYesNoView;
+			PopupYesNoView popupView = popupService.QueuePopup(PopupIdentifiers.k_popupGameQuestion, true) as PopupYesNoView;
 
 			popupView.SetHeaderText(loc.GetGameText("ConfirmPuzzlePurchaseHeader"));
 
