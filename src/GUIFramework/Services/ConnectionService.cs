@@ -282,7 +282,7 @@ namespace FrameworkOverlay
 				(Dictionary<string, System.Object> data) => 
 				{
 					// Queue for download
-					if (data != null && data.ContainsKey("Manifests"))
+					if (data != null && data.ContainsKey(ResourceDownloaderService.k_keyManifests))
 					{
 						m_resourceDownloaderService.LoadManifest(data,
 							() => 

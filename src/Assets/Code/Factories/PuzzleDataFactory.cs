@@ -14,8 +14,8 @@ namespace LinkPix
 
         public PuzzleController CreatePuzzle(PuzzleView puzzleView, int puzzleIndex)
         {
-            List<PuzzleData> puzzleData = m_puzzleDataLoader.GetAllItems();
-            PuzzleData puzzle = puzzleData [puzzleIndex];
+            List<PuzzleData> puzzles = m_puzzleDataLoader.GetAllItems();
+            PuzzleData puzzle = puzzles[puzzleIndex];
             return CreatePuzzle(puzzleView, puzzle);
         }
 

@@ -48,14 +48,12 @@ namespace FrameworkOverlay
 
         public List<GameData> GetVisibleGames()
         {
-            var visibleGames = GetAllItems().FindAll(gameData => gameData.m_visible == true);
-            return visibleGames;
+            return GetAllItems().FindAll(gameData => gameData.m_visible == true);
         }
 
         public List<GameData> GetCrossPromoGames()
         {
-            var crossPromoGames = GetAllItems().FindAll(gameData => gameData.m_crossPromo == true);
-            return crossPromoGames;
+            return GetAllItems().FindAll(gameData => gameData.m_crossPromo == true);
         }
 
         #endregion

@@ -145,7 +145,7 @@ namespace FrameworkOverlay
 
         public void SetTags(List<string> tags)
         {
-            m_state = "none";
+            m_state = ProfileStates.k_none;
             m_tags = tags ?? new List<string>();
             foreach (string tag in m_tags)
             {

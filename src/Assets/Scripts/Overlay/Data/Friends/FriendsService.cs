@@ -101,11 +101,11 @@ namespace FrameworkOverlay
 			RetrieveFriendsProfile((profiles, requests) =>
 			{
 				ProfileData profile = null;
-				foreach (var p in m_friendProfiles)
+				foreach (var friendProfile in m_friendProfiles)
 				{
-					if (p.m_playfabID == playerID)
+					if (friendProfile.m_playfabID == playerID)
 					{
-						profile = p;
+						profile = friendProfile;
 						break;
 					}
 				}
@@ -122,15 +122,15 @@ namespace FrameworkOverlay
 		{
 			RetrieveFriendsProfile((friends, friendRequests) => 
 			{
-				var profileData = new List<ProfileData>(friends.Count);
+				var gameProfiles = new List<ProfileData>(friends.Count);
 				foreach (var profile in friends)
 				{
 					if (profile.IsPlaying(gameID))
 					{
-						profileData.Add(profile);
+						gameProfiles.Add(profile);
 					}
 				}
-				callback.SafeInvoke(profileData);
+				callback.SafeInvoke(gameProfiles);
 			}, forceRefresh);
 		}
 
