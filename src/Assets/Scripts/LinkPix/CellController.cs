@@ -133,12 +133,12 @@ namespace LinkPix
 
 		public void SetSelectedImage(SelectedTileState state, float rotation = 0)
 		{
-			m_cellView.SetSelectedImage((int)state, rotation);
+			m_cellView.SetSelectedImage(state, rotation);
 		}
 
 		public void SetSelectedHighlightImage(SelectedTileState state, float rotation = 0)
 		{
-			m_cellView.SetSelectedHighlightImage((int)state, rotation);
+			m_cellView.SetSelectedHighlightImage(state, rotation);
 		}
 
 		public void DeselectCell()

@@ -104,12 +104,12 @@ namespace LinkPix
 			}
 		}
 
-		public void SetSelectedImage(int state, float rotation)
+		public void SetSelectedImage(CellController.SelectedTileState state, float rotation)
 		{
 			SetLinkImage(m_selectedImage, state, rotation);
 		}
 
-		public void SetSelectedHighlightImage(int state, float rotation)
+		public void SetSelectedHighlightImage(CellController.SelectedTileState state, float rotation)
 		{
 			m_selectedHighlightImage.gameObject.SetActive(true);
 			SetLinkImage(m_selectedHighlightImage, state, rotation);
@@ -226,9 +226,9 @@ namespace LinkPix
 			OnCellTouchEnter.SafeInvoke(this);
 		}
 
-		private void SetLinkImage(Image image, int state, float rotation)
+		private void SetLinkImage(Image image, CellController.SelectedTileState state, float rotation)
 		{
-			image.sprite = GetLinkSprite((CellController.SelectedTileState)state);
+			image.sprite = GetLinkSprite(state);
 			image.transform.localEulerAngles = new Vector3(0.0f, 0.0f, rotation);
 		}
 

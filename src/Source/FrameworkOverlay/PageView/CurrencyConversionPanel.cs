@@ -60,16 +60,16 @@ namespace FrameworkOverlay
             m_slider.minValue = 0;
             m_slider.maxValue = m_currentAmount = currentAmount;
 
-            string currentText = m_localisationService.GetFrameworkText("InBankTextFormat");
-            m_currentText.SafeText(string.Format(currentText, currentAmount));
+            string currentFormat = m_localisationService.GetFrameworkText("InBankTextFormat");
+            m_currentText.SafeText(string.Format(currentFormat, currentAmount));
 
             OnSliderValueChanged(m_amountToConvert);
         }
 
         public void SetAchievementsAmount(int achievementsUnlocked, int achievementsAmount)
         {
-            string totalText = m_localisationService.GetFrameworkText("TrophiesUnlockedTextFormat");
-            m_totalText.SafeText(string.Format(totalText, achievementsUnlocked, achievementsAmount));
+            string totalFormat = m_localisationService.GetFrameworkText("TrophiesUnlockedTextFormat");
+            m_totalText.SafeText(string.Format(totalFormat, achievementsUnlocked, achievementsAmount));
         }
 
         public void OnSliderValueChanged(float amount)
@@ -94,8 +94,8 @@ namespace FrameworkOverlay
 
             int balance = m_bankService.GetBalance("credits");
 
-            string conversionText = m_localisationService.GetFrameworkText("ConvertTextFormat");
-            m_convertText.SafeText(string.Format(conversionText, m_amountToConvert, convertedValue, balance));
+            string conversionFormat = m_localisationService.GetFrameworkText("ConvertTextFormat");
+            m_convertText.SafeText(string.Format(conversionFormat, m_amountToConvert, convertedValue, balance));
         }
 
         public void OnConvertPressed()

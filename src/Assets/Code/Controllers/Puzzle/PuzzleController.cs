@@ -33,8 +33,8 @@ namespace LinkPix
 
             public ControllerFSM()
             {
-                AddTransitionInfo<Action, State>(Action.Idle, State.Initialising, State.Idling);
-                AddTransitionInfo<Action, State>(Action.Complete, State.Idling, State.Completing);
+                AddTransitionInfo(Action.Idle, State.Initialising, State.Idling);
+                AddTransitionInfo(Action.Complete, State.Idling, State.Completing);
             }
         }
 

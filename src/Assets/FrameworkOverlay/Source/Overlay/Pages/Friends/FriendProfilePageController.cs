@@ -61,7 +61,7 @@ namespace FrameworkOverlay
             GameData gameData = gameSettings.GetGameData();
 
             bool showInvite = !m_friendsService.IsInvited(profileData.m_playfabID)
-                              && profileData.m_state == "none"
+                              && profileData.m_state == ProfileStates.k_none
                               && !profileData.IsPlaying(gameData.m_id);
 
             if (showInvite)

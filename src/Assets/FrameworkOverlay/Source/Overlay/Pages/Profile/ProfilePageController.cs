@@ -219,8 +219,7 @@ namespace FrameworkOverlay
         }
 
         List<string> GetAvailableProfilePictures() {
-            List<string> profilePictures = m_resourceDownloaderService.GetResourceIDs(k_profilePicturesPattern, CoreFramework.StringComparator.StartsWith);
-            return profilePictures;
+            return m_resourceDownloaderService.GetResourceIDs(k_profilePicturesPattern, CoreFramework.StringComparator.StartsWith);
         }
 
         void RefreshDisplayName() {
