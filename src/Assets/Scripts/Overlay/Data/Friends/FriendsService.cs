@@ -159,8 +159,8 @@ namespace FrameworkOverlay
 								if (cachedProfile.m_playfabID == friend.FriendPlayFabId)
 								{
 									foundMatch = true;
-									bool pending = cachedProfile.m_tags.Contains("pending");
-									bool isRequest = cachedProfile.m_tags.Contains("request");
+									bool pending = cachedProfile.m_tags.Contains(ProfileStates.k_pending);
+									bool isRequest = cachedProfile.m_tags.Contains(ProfileStates.k_request);
 									if (pending || isRequest || (cachedProfile.m_lastRetrieved + m_friendCachingPeriod <= DateTime.Now))
 									{
 										cachedProfiles.Remove(cachedProfile);
@@ -346,7 +346,7 @@ namespace FrameworkOverlay
 			m_friendRequests.Clear();
 			foreach (var profileData in profiles)
 			{
-				if (profileData.m_tags.Contains("request"))
+				if (profileData.m_tags.Contains(ProfileStates.k_request))
 				{
 					m_friendRequests.Add(profileData);
 				}
