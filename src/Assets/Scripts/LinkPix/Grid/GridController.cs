@@ -697,10 +697,10 @@ namespace LinkPix
             {
                 if(links.Contains(cell))
                 {
-                    foreach(var c in links)
+                    foreach(var linkedCell in links)
                     {
-                        c.SetUnused();
-                        m_gridView.m_drawableGrid.RestoreCell(c.m_gridPosition);
+                        linkedCell.SetUnused();
+                        m_gridView.m_drawableGrid.RestoreCell(linkedCell.m_gridPosition);
                     }
                     m_completedLinks.Remove(links);
                     break;
